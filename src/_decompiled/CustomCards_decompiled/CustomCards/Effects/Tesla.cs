@@ -1,0 +1,140 @@
+using System.Collections.Generic;
+using System.Linq;
+using CustomCards.Testing;
+using HarmonyLib;
+using Photon.Pun;
+using UnityEngine;
+
+namespace CustomCards.Effects;
+
+internal static class Tesla
+{
+	private static readonly AccessTools.FieldRef<ProjectileHit, bool> HasControl = AccessTools.FieldRefAccess<ProjectileHit, bool>("hasControl");
+
+	public static void OnBulletHit(ProjectileHit bullet, Vector2 point, int viewID, int colliderID)
+	{
+		Player ownPlayer = bullet.ownPlayer;
+		int count = CardUtils.CountCard(ownPlayer, "Tesla");
+		if (count <= 0)
+		{
+			return;
+		}
+		TeslaHitCounter teslaHitCounter = ((Component)bullet).GetComponent<TeslaHitCounter>();
+		if ((Object)teslaHitCounter == (Object)null)
+		{
+			teslaHitCounter = ((Component)bullet).gameObject.AddComponent<TeslaHitCounter>();
+		}
+		int seed = (bullet.view ? bullet.view.ViewID : 0) * 7919 + teslaHitCounter.hits++;
+		if (new System.Random(seed).NextDouble() >= (double)Mathf.Min(1f, 0.3f * (float)count))
+		{
+			return;
+		}
+		Transform hitRoot = ((viewID != -1 && (bool)(Object)PhotonNetwork.GetPhotonView(viewID)) ? ((Component)PhotonNetwork.GetPhotonView(viewID)).transform.root : null);
+		Dictionary<Transform, Collider2D> targets = new Dictionary<Transform, Collider2D>();
+		Collider2D[] colliders = Physics2D.OverlapCircleAll(point, 7f);
+		for (int i = 0; i < colliders.Length; i++)
+		{
+			Collider2D collider = colliders[i];
+			Transform root = ((Component)collider).transform.root;
+			if ((Object)root == (Object)hitRoot || (Object)root == (Object)((Component)ownPlayer).transform.root || targets.ContainsKey(root))
+			{
+				continue;
+			}
+			Player player = ((Component)root).GetComponent<Player>();
+			if ((Object)player != (Object)null)
+			{
+				if (player.teamID != ownPlayer.teamID && CardUtils.Alive(player))
+				{
+					targets[root] = collider;
+				}
+			}
+			else if ((Object)((Component)collider).GetComponentInParent<Damagable>() != (Object)null || (Object)((Component)collider).GetComponentInParent<NetworkPhysicsObject>() != (Object)null)
+			{
+				targets[root] = collider;
+			}
+		}
+		foreach (KeyValuePair<Transform, Collider2D> item in targets.OrderBy((KeyValuePair<Transform, Collider2D> kv) => Vector2.Distance(point, kv.Value.bounds.ClosestPoint(point))).Take(2))
+		{
+			Collider2D target = item.Value;
+			Vector2 hitPoint = target.bounds.ClosestPoint(point);
+			if (hitPoint == point)
+			{
+				hitPoint = target.bounds.center;
+			}
+			Vector2 direction = (hitPoint - point).normalized;
+			Lightning.Spawn(point, hitPoint);
+			Damagable damagable = ((Component)target).GetComponentInParent<Damagable>();
+			if ((Object)damagable != (Object)null && HasControl(bullet))
+			{
+				DamageLog.SourceOverride = "Tesla arc";
+				try
+				{
+					damagable.CallTakeDamage(direction * bullet.damage * 0.5f, hitPoint, bullet.ownWeapon, ownPlayer, true);
+				}
+				finally
+				{
+					DamageLog.SourceOverride = null;
+				}
+			}
+			NetworkPhysicsObject physicsObject = ((Component)target).GetComponentInParent<NetworkPhysicsObject>();
+			if ((Object)physicsObject != (Object)null)
+			{
+				physicsObject.BulletPush(direction * (bullet.force * 0.5f + bullet.damage * 100f) * 0.5f, ((Component)physicsObject).transform.InverseTransformPoint(hitPoint), ownPlayer.data);
+			}
+		}
+	}
+}
+internal class TeslaHitCounter : MonoBehaviour
+{
+	public int hits;
+}
+internal class Lightning : MonoBehaviour
+{
+	private LineRenderer line;
+
+	private float born;
+
+	private Vector2 from;
+
+	private Vector2 to;
+
+	private const float Lifetime = 0.25f;
+
+	public static void Spawn(Vector2 from, Vector2 to)
+	{
+		GameObject lightningObject = new GameObject("CustomCards_Lightning");
+		Lightning lightning = lightningObject.AddComponent<Lightning>();
+		lightning.from = from;
+		lightning.to = to;
+		lightning.born = Time.time;
+		lightning.line = VisualUtils.NewLine(lightningObject.transform, new Color(0.5f, 0.85f, 1f), 0.12f);
+		lightning.Rebuild();
+	}
+
+	private void Rebuild()
+	{
+		line.positionCount = 9;
+		Vector2 direction = (to - from).normalized;
+		Vector2 normal = Vector2.Perpendicular(direction);
+		for (int i = 0; i <= 8; i++)
+		{
+			float t = (float)i / 8f;
+			float offset = ((i == 0 || i == 8) ? 0f : Random.Range(-0.35f, 0.35f));
+			line.SetPosition(i, Vector2.Lerp(from, to, t) + normal * offset);
+		}
+	}
+
+	private void Update()
+	{
+		float progress = (Time.time - born) / 0.25f;
+		if (progress >= 1f)
+		{
+			Object.Destroy((Object)(object)((Component)this).gameObject);
+			return;
+		}
+		Rebuild();
+		Color color = line.startColor;
+		color.a = 1f - progress;
+		line.startColor = (line.endColor = color);
+	}
+}
