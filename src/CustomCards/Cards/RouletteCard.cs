@@ -27,7 +27,7 @@ namespace CustomCards.Cards
                 RouletteHistory ownerHistory = owner.GetComponent<RouletteHistory>();
                 int copyCount = CardUtils.CountCard(player, CardName);
                 if (ownerHistory != null && copyCount < ownerHistory.rolls.Count)
-                    Roulette.Apply(player, ownerHistory.rolls[copyCount], addEvent: false);
+                    Roulette.Apply(player, ownerHistory.rolls[copyCount], showText: false);
                 return;
             }
 
@@ -42,7 +42,7 @@ namespace CustomCards.Cards
             RouletteRoll roll = GetComponent<RouletteRoll>();
             if (roll != null && roll.TryGetRoll(out Roulette.Roll spun))
             {
-                Roulette.Apply(player, spun, addEvent: false);
+                Roulette.Apply(player, spun, showText: false);
             }
             else if (Photon.Pun.PhotonNetwork.OfflineMode || Photon.Pun.PhotonNetwork.IsMasterClient)
             {

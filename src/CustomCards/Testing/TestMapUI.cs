@@ -10,6 +10,8 @@ using System.Linq;
 
 namespace CustomCards.Testing
 {
+    using Cards = ModdingUtils.Utils.Cards;
+
     public class TestMapUI : MonoBehaviour
     {
         public const string LockKey = "CustomCards_TestMap";

@@ -1,0 +1,53 @@
+// Stand-in for ROUNDS' map-object and scene helpers: NetworkPhysicsObject, PhotonMapObject, SFPolygon (soft-shadow polygon) and DynamicParticles.
+using UnityEngine;
+
+// A map object bullets push around.
+public class NetworkPhysicsObject : MonoBehaviour
+{
+    public void BulletPush(Vector2 force, Vector2 localPoint, CharacterData asker)
+    {
+        Rigidbody2D body = GetComponent<Rigidbody2D>();
+        if (body != null && body.bodyType == RigidbodyType2D.Dynamic)
+        {
+            body.AddForce(force, ForceMode2D.Force);
+        }
+    }
+}
+
+// Marks a map object the network keeps in step.
+public class PhotonMapObject : MonoBehaviour
+{
+}
+
+// The shadow outline of a piece of level geometry.
+public class SFPolygon : MonoBehaviour
+{
+    public Vector2[] verts = new Vector2[0];
+
+    public void CopyFromCollider(Collider2D collider)
+    {
+        BoxCollider2D box = collider as BoxCollider2D;
+        if (box == null)
+        {
+            return;
+        }
+        Vector2 h = box.size * 0.5f;
+        Vector2 o = box.offset;
+        verts = new[] { o + new Vector2(-h.x, -h.y), o + new Vector2(h.x, -h.y), o + new Vector2(h.x, h.y), o + new Vector2(-h.x, h.y) };
+    }
+}
+
+// The game's particle bursts; nothing is drawn here.
+public class DynamicParticles : MonoBehaviour
+{
+    public static DynamicParticles instance;
+
+    private void Awake()
+    {
+        instance = this;
+    }
+
+    public void PlayBulletHit(float damage, Transform spawnerTransform, HitInfo hit, Color projectielColor)
+    {
+    }
+}
