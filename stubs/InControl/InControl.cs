@@ -25,8 +25,6 @@ namespace InControl
                 changedAtFrame = Time.frameCount;
             }
         }
-
-        public static implicit operator bool(OneAxisInputControl control) => control.IsPressed;
     }
 
     public class InputControl : OneAxisInputControl
@@ -35,12 +33,6 @@ namespace InControl
 
     public class PlayerAction : OneAxisInputControl
     {
-        public string Name { get; }
-
-        public PlayerAction(string name)
-        {
-            Name = name;
-        }
     }
 
     // A stick: the value the host sets, or (built from four buttons) right - left, up - down.
@@ -84,13 +76,13 @@ namespace InControl
     {
         // null: the keyboard and mouse.
         public InputDevice Device;
-        public readonly PlayerAction Fire = new PlayerAction("Fire");
-        public readonly PlayerAction Block = new PlayerAction("Block");
-        public readonly PlayerAction Jump = new PlayerAction("Jump");
-        public readonly PlayerAction Left = new PlayerAction("Left");
-        public readonly PlayerAction Right = new PlayerAction("Right");
-        public readonly PlayerAction Up = new PlayerAction("Up");
-        public readonly PlayerAction Down = new PlayerAction("Down");
+        public readonly PlayerAction Fire = new PlayerAction();
+        public readonly PlayerAction Block = new PlayerAction();
+        public readonly PlayerAction Jump = new PlayerAction();
+        public readonly PlayerAction Left = new PlayerAction();
+        public readonly PlayerAction Right = new PlayerAction();
+        public readonly PlayerAction Up = new PlayerAction();
+        public readonly PlayerAction Down = new PlayerAction();
         public readonly PlayerTwoAxisAction Move;
         public readonly PlayerTwoAxisAction Aim = new PlayerTwoAxisAction();
 
@@ -136,11 +128,6 @@ namespace InControl
             {
                 devices.Add(device);
             }
-        }
-
-        public static void DetachDevice(InputDevice device)
-        {
-            devices.Remove(device);
         }
     }
 }

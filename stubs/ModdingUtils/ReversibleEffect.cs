@@ -3,115 +3,35 @@ using UnityEngine;
 
 namespace ModdingUtils.MonoBehaviours
 {
-    // Each stat becomes value * _mult + _add; the change made is kept so exactly it can be taken back.
     public class GunStatModifier
     {
-        public float damage_add;
         public float damage_mult = 1f;
-        public float attackSpeed_add;
         public float attackSpeed_mult = 1f;
-        private float damage_delta;
-        private float attackSpeed_delta;
-
-        public void ApplyGunStatModifier(Gun gun)
-        {
-            damage_delta = ReversibleEffect.Delta(gun.damage, damage_add, damage_mult);
-            attackSpeed_delta = ReversibleEffect.Delta(gun.attackSpeed, attackSpeed_add, attackSpeed_mult);
-            gun.damage += damage_delta;
-            gun.attackSpeed += attackSpeed_delta;
-        }
-
-        public void RemoveGunStatModifier(Gun gun)
-        {
-            gun.damage -= damage_delta;
-            gun.attackSpeed -= attackSpeed_delta;
-            damage_delta = attackSpeed_delta = 0f;
-        }
     }
 
     public class GunAmmoStatModifier
     {
-        public float reloadTimeMultiplier_add;
         public float reloadTimeMultiplier_mult = 1f;
-        private float reloadTimeMultiplier_delta;
-
-        public void ApplyGunAmmoStatModifier(GunAmmo gunAmmo)
-        {
-            reloadTimeMultiplier_delta = ReversibleEffect.Delta(gunAmmo.reloadTimeMultiplier, reloadTimeMultiplier_add, reloadTimeMultiplier_mult);
-            gunAmmo.reloadTimeMultiplier += reloadTimeMultiplier_delta;
-        }
-
-        public void RemoveGunAmmoStatModifier(GunAmmo gunAmmo)
-        {
-            gunAmmo.reloadTimeMultiplier -= reloadTimeMultiplier_delta;
-            reloadTimeMultiplier_delta = 0f;
-        }
     }
 
     public class CharacterStatModifiersModifier
     {
-        public float movementSpeed_add;
         public float movementSpeed_mult = 1f;
-        public float jump_add;
         public float jump_mult = 1f;
-        private float movementSpeed_delta;
-        private float jump_delta;
-
-        public void ApplyCharacterStatModifiersModifier(CharacterStatModifiers stats)
-        {
-            movementSpeed_delta = ReversibleEffect.Delta(stats.movementSpeed, movementSpeed_add, movementSpeed_mult);
-            jump_delta = ReversibleEffect.Delta(stats.jump, jump_add, jump_mult);
-            stats.movementSpeed += movementSpeed_delta;
-            stats.jump += jump_delta;
-        }
-
-        public void RemoveCharacterStatModifiersModifier(CharacterStatModifiers stats)
-        {
-            stats.movementSpeed -= movementSpeed_delta;
-            stats.jump -= jump_delta;
-            movementSpeed_delta = jump_delta = 0f;
-        }
     }
 
     public class BlockModifier
     {
-        public float cdMultiplier_add;
         public float cdMultiplier_mult = 1f;
-        private float cdMultiplier_delta;
-
-        public void ApplyBlockModifier(Block block)
-        {
-            cdMultiplier_delta = ReversibleEffect.Delta(block.cdMultiplier, cdMultiplier_add, cdMultiplier_mult);
-            block.cdMultiplier += cdMultiplier_delta;
-        }
-
-        public void RemoveBlockModifier(Block block)
-        {
-            block.cdMultiplier -= cdMultiplier_delta;
-            cdMultiplier_delta = 0f;
-        }
     }
 
     public class HealthHandlerModifier
     {
         public float regen_add;
-        public float regen_mult = 1f;
-        private float regen_delta;
-
-        public void ApplyHealthHandlerModifier(HealthHandler health)
-        {
-            regen_delta = ReversibleEffect.Delta(health.regeneration, regen_add, regen_mult);
-            health.regeneration += regen_delta;
-        }
-
-        public void RemoveHealthHandlerModifier(HealthHandler health)
-        {
-            health.regeneration -= regen_delta;
-            regen_delta = 0f;
-        }
     }
 
     // Added to a player's object; the modifiers are filled in after adding it and applied in Start.
+    // Each stat becomes value * _mult + _add; the change made is kept, so exactly it is taken back.
     public class ReversibleEffect : MonoBehaviour
     {
         public GunStatModifier gunStatModifier = new GunStatModifier();
@@ -124,15 +44,7 @@ namespace ModdingUtils.MonoBehaviours
         public CharacterData data;
         public Gun gun;
         public GunAmmo gunAmmo;
-        public CharacterStatModifiers characterStatModifiers;
-        public Block block;
-        public HealthHandler health;
-        private bool applied;
-
-        internal static float Delta(float value, float add, float mult)
-        {
-            return value * mult + add - value;
-        }
+        private float[] deltas;
 
         private void Awake()
         {
@@ -140,9 +52,6 @@ namespace ModdingUtils.MonoBehaviours
             data = GetComponent<CharacterData>();
             gun = data.weaponHandler.gun;
             gunAmmo = gun.GetComponentInChildren<GunAmmo>();
-            characterStatModifiers = data.stats;
-            block = data.block;
-            health = data.healthHandler;
         }
 
         private void Start()
@@ -152,30 +61,40 @@ namespace ModdingUtils.MonoBehaviours
 
         public void ApplyModifiers()
         {
-            if (applied)
+            if (deltas != null)
             {
                 return;
             }
-            applied = true;
-            gunStatModifier.ApplyGunStatModifier(gun);
-            gunAmmoStatModifier.ApplyGunAmmoStatModifier(gunAmmo);
-            characterStatModifiersModifier.ApplyCharacterStatModifiersModifier(characterStatModifiers);
-            blockModifier.ApplyBlockModifier(block);
-            healthHandlerModifier.ApplyHealthHandlerModifier(health);
+            deltas = new float[7];
+            Change(ref gun.damage, gunStatModifier.damage_mult, 0f, 0);
+            Change(ref gun.attackSpeed, gunStatModifier.attackSpeed_mult, 0f, 1);
+            Change(ref gunAmmo.reloadTimeMultiplier, gunAmmoStatModifier.reloadTimeMultiplier_mult, 0f, 2);
+            Change(ref data.stats.movementSpeed, characterStatModifiersModifier.movementSpeed_mult, 0f, 3);
+            Change(ref data.stats.jump, characterStatModifiersModifier.jump_mult, 0f, 4);
+            Change(ref data.block.cdMultiplier, blockModifier.cdMultiplier_mult, 0f, 5);
+            Change(ref data.healthHandler.regeneration, 1f, healthHandlerModifier.regen_add, 6);
         }
 
         public void ClearModifiers()
         {
-            if (!applied)
+            if (deltas == null)
             {
                 return;
             }
-            applied = false;
-            gunStatModifier.RemoveGunStatModifier(gun);
-            gunAmmoStatModifier.RemoveGunAmmoStatModifier(gunAmmo);
-            characterStatModifiersModifier.RemoveCharacterStatModifiersModifier(characterStatModifiers);
-            blockModifier.RemoveBlockModifier(block);
-            healthHandlerModifier.RemoveHealthHandlerModifier(health);
+            gun.damage -= deltas[0];
+            gun.attackSpeed -= deltas[1];
+            gunAmmo.reloadTimeMultiplier -= deltas[2];
+            data.stats.movementSpeed -= deltas[3];
+            data.stats.jump -= deltas[4];
+            data.block.cdMultiplier -= deltas[5];
+            data.healthHandler.regeneration -= deltas[6];
+            deltas = null;
+        }
+
+        private void Change(ref float value, float mult, float add, int index)
+        {
+            deltas[index] = value * mult + add - value;
+            value += deltas[index];
         }
 
         private void OnDestroy()

@@ -18,11 +18,6 @@ namespace Photon.Pun
         AllBufferedViaServer,
     }
 
-    [AttributeUsage(AttributeTargets.Method)]
-    public class PunRPC : Attribute
-    {
-    }
-
     public class DefaultPool
     {
         // Prefabs by name, looked at before the game's own (cards register here).
@@ -87,11 +82,6 @@ namespace Photon.Pun
         public static void Destroy(GameObject obj)
         {
             UnityEngine.Object.Destroy(obj);
-        }
-
-        public static void Destroy(PhotonView view)
-        {
-            UnityEngine.Object.Destroy(view.gameObject);
         }
 
         public static PhotonView GetPhotonView(int viewID)
@@ -205,10 +195,5 @@ namespace Photon.Pun
             }
             return null;
         }
-    }
-
-    public class MonoBehaviourPun : MonoBehaviour
-    {
-        public PhotonView photonView => GetComponent<PhotonView>();
     }
 }

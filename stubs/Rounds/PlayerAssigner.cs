@@ -37,7 +37,7 @@ public class PlayerAssigner : MonoBehaviour
         CharacterData data = obj.GetComponent<CharacterData>();
         if (isAI)
         {
-            data.input.controlledElseWhere = true;
+            data.SetAI();
         }
         else
         {
@@ -48,11 +48,12 @@ public class PlayerAssigner : MonoBehaviour
         player.AssignColorID(id);
         yield return null;
         waitingForPlayer = false;
-        if (obj != null && !PlayerManager.instance.players.Contains(player))
+        if (obj == null)
         {
-            PlayerManager.instance.PlayerJoined(player);
+            yield break;
         }
-        if (obj != null && GM_Test.instance != null && GM_Test.instance.isRunning)
+        PlayerManager.instance.PlayerJoined(player);
+        if (GM_Test.instance != null && GM_Test.instance.isRunning)
         {
             GM_Test.instance.PlayerWasAdded(player);
         }

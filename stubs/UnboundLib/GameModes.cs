@@ -42,7 +42,6 @@ namespace UnboundLib.GameModes
         };
 
         public static IGameModeHandler CurrentHandler { get; private set; }
-        public static string CurrentHandlerID { get; private set; }
 
         public static void AddHook(string key, Func<IGameModeHandler, IEnumerator> action)
         {
@@ -52,14 +51,6 @@ namespace UnboundLib.GameModes
                 hooks[key] = list;
             }
             list.Add(action);
-        }
-
-        public static void RemoveHook(string key, Func<IGameModeHandler, IEnumerator> action)
-        {
-            if (hooks.TryGetValue(key, out List<Func<IGameModeHandler, IEnumerator>> list))
-            {
-                list.Remove(action);
-            }
         }
 
         // Runs the hooks registered under key one after another, each to its end.
@@ -86,7 +77,6 @@ namespace UnboundLib.GameModes
                 throw new ArgumentException("No game mode handler with id " + id);
             }
             CurrentHandler?.SetActive(false);
-            CurrentHandlerID = id;
             CurrentHandler = id == null ? null : handlers[id];
             CurrentHandler?.SetActive(true);
         }
@@ -130,8 +120,6 @@ namespace UnboundLib.GameModes
         // What the match is doing now ("Idle" when no match runs).
         public string Phase => match != null ? phase : "Idle";
         public int PointsPlayed { get; private set; }
-        // Points won by each team (the team left alive at a point's end).
-        public readonly Dictionary<int, int> TeamPoints = new Dictionary<int, int>();
 
         public VersusHandler()
         {
@@ -156,7 +144,6 @@ namespace UnboundLib.GameModes
         {
             Stop();
             PointsPlayed = 0;
-            TeamPoints.Clear();
             GameObject obj = new GameObject("Versus match");
             UnityEngine.Object.DontDestroyOnLoad(obj);
             match = obj.AddComponent<VersusMatch>();
@@ -167,7 +154,7 @@ namespace UnboundLib.GameModes
         {
             if (match != null)
             {
-                UnityEngine.Object.Destroy(match.gameObject);
+                UnityEngine.Object.DestroyImmediate(match.gameObject);
             }
             match = null;
         }
@@ -188,17 +175,11 @@ namespace UnboundLib.GameModes
                 GameManager.instance.battleOngoing = true;
                 phase = "Battle";
                 yield return GameModeManager.TriggerHook(GameModeHooks.HookBattleStart);
-                while (TeamsAlive().Count > 1)
+                while (TeamsAlive() > 1)
                 {
                     yield return null;
                 }
                 GameManager.instance.battleOngoing = false;
-                List<int> left = TeamsAlive();
-                if (left.Count == 1)
-                {
-                    TeamPoints.TryGetValue(left[0], out int won);
-                    TeamPoints[left[0]] = won + 1;
-                }
                 PointsPlayed++;
                 phase = "PointEnd";
                 yield return GameModeManager.TriggerHook(GameModeHooks.HookPointEnd);
@@ -246,9 +227,9 @@ namespace UnboundLib.GameModes
             }
         }
 
-        private static List<int> TeamsAlive()
+        private static int TeamsAlive()
         {
-            return PlayerManager.instance.players.Where(p => p != null && !p.data.dead).Select(p => p.teamID).Distinct().ToList();
+            return PlayerManager.instance.players.Where(p => p != null && !p.data.dead).Select(p => p.teamID).Distinct().Count();
         }
     }
 

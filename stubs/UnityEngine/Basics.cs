@@ -36,8 +36,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            timeD = unscaledTimeD = levelLoadTime = 0;
-            frameCount = 0;
+            // the clock runs on, for the waits of behaviours that outlive a reset
             timeScale = 1f;
             deltaTime = unscaledDeltaTime = 0f;
         }

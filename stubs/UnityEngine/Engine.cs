@@ -24,11 +24,11 @@ namespace UnityEngine
 
         // Host API ------------------------------------------------------------------------------------
 
-        // Destroys every object at once (except Keep()ed ones and Resources assets), fresh scene, Time/Random/Input/GUI reset.
+        // Destroys every object at once (except DontDestroyOnLoad ones and Resources assets), fresh scene, Time/Random/Input/GUI reset.
         public static void Reset(int seed = 0)
         {
             foreach (GameObject go in objects.ToArray())
-                if (!go.destroyed && go.transform.parent == null && !go.asset && !kept.Contains(go)) DestroyNow(go);
+                if (!go.destroyed && go.transform.parent == null && !go.asset && go.sceneData != SceneManager.ddol) DestroyNow(go);
             doomed.Clear();
             coroutines.RemoveAll(c => c.done);
             Sweep();

@@ -220,10 +220,7 @@ namespace UnityEngine
             passClickable = new List<string>();
             passFields = new List<string>();
             ResetState();
-            Event e = new Event { type = EventType.Repaint };
-            Vector3 m = Input.mousePosition;
-            float sx = matrix.m00 != 0f ? matrix.m00 : 1f, sy = matrix.m11 != 0f ? matrix.m11 : 1f;
-            e.mousePosition = new Vector2(m.x / sx, (Screen.height - m.y) / sy);
+            Event e = new Event { type = EventType.Repaint, mousePosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y) };
             KeyCode down = Input.DownThisFrame().OrderBy(k => k).FirstOrDefault();
             if (Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1)) { e.type = EventType.MouseDown; e.button = Input.GetMouseButtonDown(0) ? 0 : 1; e.clickCount = 1; }
             else if (down != KeyCode.None) { e.type = EventType.KeyDown; e.keyCode = down; }
@@ -274,17 +271,17 @@ namespace UnityEngine
         internal static bool DoToggle(bool value, string text, GUIStyle style)
         {
             string t = Text(text, style);
+            if (Clickable(t)) value = !value;
             Record((value ? "[x] " : "[ ] ") + t);
-            return Clickable(t) ? !value : value;
+            return value;
         }
 
         internal static int DoToolbar(int selected, string[] texts, GUIStyle style)
         {
             string[] t = texts.Select(s => Text(s, style)).ToArray();
+            for (int i = 0; i < t.Length; i++) if (Clickable(t[i])) selected = i;
             Record(string.Join(" ", t.Select((s, i) => i == selected ? "<" + s + ">" : s)));
-            int picked = selected;
-            for (int i = 0; i < t.Length; i++) if (Clickable(t[i])) picked = i;
-            return picked;
+            return selected;
         }
 
         internal static string DoTextField(string value, GUIStyle style)
