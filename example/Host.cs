@@ -69,6 +69,21 @@ namespace Example
 
         private static string Key(string name)
         {
+            // `key Pad1`: pad 1 (plugged in on first use) presses its A button (Action1).
+            if (name.StartsWith("Pad", StringComparison.OrdinalIgnoreCase) && name.Length > 3)
+            {
+                string padName = "Pad " + name.Substring(3);
+                InputDevice pad = InputManager.ActiveDevices.FirstOrDefault(d => d.Name == padName);
+                if (pad == null)
+                {
+                    pad = new InputDevice(padName);
+                    InputManager.AttachDevice(pad);
+                }
+                pad.Action1.SetPressed(true);
+                Engine.Frame();
+                pad.Action1.SetPressed(false);
+                return "";
+            }
             if (!Enum.TryParse(name, true, out KeyCode key))
             {
                 return "No key called '" + name + "'.";

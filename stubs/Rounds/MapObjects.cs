@@ -9,7 +9,8 @@ public class NetworkPhysicsObject : MonoBehaviour
         Rigidbody2D body = GetComponent<Rigidbody2D>();
         if (body != null && body.bodyType == RigidbodyType2D.Dynamic)
         {
-            body.AddForce(force, ForceMode2D.Force);
+            // whatever its mass, a push of 1000 makes it 1 unit/s faster
+            body.AddForce(force / 1000f * body.mass, ForceMode2D.Impulse);
         }
     }
 }

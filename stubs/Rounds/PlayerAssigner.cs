@@ -1,4 +1,4 @@
-// Stand-in for ROUNDS' PlayerAssigner: makes players from the player prefab and lets a keyboard player join on Space.
+// Stand-in for ROUNDS' PlayerAssigner: makes players from the player prefab and lets a keyboard player join on Space and a pad on its Action1.
 using System.Collections;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -70,6 +70,14 @@ public class PlayerAssigner : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.Space) && !keyboardTaken)
         {
             StartCoroutine(CreatePlayer(null, false));
+            return;
+        }
+        // A pad nobody uses joins on its Action1.
+        InputDevice pad = InputManager.ActiveDevices.FirstOrDefault(d => d.Action1.WasPressed
+            && !PlayerManager.instance.players.Any(p => p != null && p.data.playerActions != null && p.data.playerActions.Device == d));
+        if (pad != null)
+        {
+            StartCoroutine(CreatePlayer(pad, false));
         }
     }
 }

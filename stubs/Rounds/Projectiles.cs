@@ -590,9 +590,10 @@ internal static class Bullets
         bullet.AddComponent<RayHitBulletSound>();
         GameObject collision = new GameObject("Collision");
         collision.transform.SetParent(bullet.transform, false);
-        BoxCollider2D box = collision.AddComponent<BoxCollider2D>();
-        box.isTrigger = true;
-        box.size = new Vector2(0.4f, 0.4f);
+        // a circle: the bullet's facing turns its transform out of the 2D plane
+        CircleCollider2D circle = collision.AddComponent<CircleCollider2D>();
+        circle.isTrigger = true;
+        circle.radius = 0.2f;
         collision.AddComponent<ProjectileCollision>();
         GameObject trail = new GameObject("Trail");
         trail.transform.SetParent(bullet.transform, false);

@@ -3,9 +3,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.SceneManagement;
 using System.Reflection;
-using System.Runtime.CompilerServices;
+using UnityEngine.SceneManagement;
 
 #pragma warning disable SYSLIB0050
 namespace UnityEngine
@@ -17,14 +16,13 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<KeyValuePair<Object, double>> doomed = new List<KeyValuePair<Object, double>>();
-        private static readonly HashSet<GameObject> kept = new HashSet<GameObject>();
 
         private enum Msg { Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnGUI, OnDisable, OnDestroy }
         private static readonly Dictionary<Type, MethodInfo[]> messages = new Dictionary<Type, MethodInfo[]>();
 
         // Host API ------------------------------------------------------------------------------------
 
-        // Destroys every object at once (except DontDestroyOnLoad ones and Resources assets), fresh scene, Time/Random/Input/GUI reset.
+        // Destroys every object at once (except DontDestroyOnLoad ones and Resources assets); fresh scene; resets timeScale, Random, Input, GUI.
         public static void Reset(int seed = 0)
         {
             foreach (GameObject go in objects.ToArray())
@@ -39,12 +37,8 @@ namespace UnityEngine
             GUI.Reset();
         }
 
-        // Marks a root object (the plugin's, a card's) to outlive Reset(); it also outlives scene loads.
-        public static void Keep(GameObject go)
-        {
-            Object.DontDestroyOnLoad(go);
-            kept.Add(go.transform.root.gameObject);
-        }
+        // A root object (the plugin's, a card's) that outlives Reset() and scene loads: DontDestroyOnLoad.
+        public static void Keep(GameObject go) => Object.DontDestroyOnLoad(go);
 
         public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
@@ -65,50 +59,34 @@ namespace UnityEngine
             Sweep();
         }
 
-        // Messages -------------------------------------------------------------------------------------
+        // Messages (found by name, private ones too, the most derived first) ------------------------------
 
         private static MethodInfo[] Messages(Type type)
         {
             if (messages.TryGetValue(type, out MethodInfo[] found)) return found;
             string[] names = Enum.GetNames(typeof(Msg));
             found = new MethodInfo[names.Length];
-            for (int i = 0; i < names.Length; i++) found[i] = FindMethod(type, names[i], Type.EmptyTypes);
+            for (int i = 0; i < names.Length; i++)
+                for (Type t = type; found[i] == null && t != typeof(MonoBehaviour); t = t.BaseType)
+                    found[i] = t.GetMethod(names[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
             return messages[type] = found;
         }
 
-        private static MethodInfo FindMethod(Type type, string name, Type[] args)
-        {
-            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Object); t = t.BaseType)
-            {
-                MethodInfo m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, args, null);
-                if (m != null) return m;
-            }
-            return null;
-        }
+        private static object Send(MonoBehaviour mb, Msg msg) => Invoke(mb, Messages(mb.GetType())[(int)msg]);
 
-        private static object Send(MonoBehaviour mb, Msg msg) => Invoke(mb, Messages(mb.GetType())[(int)msg], null);
-
-        private static object Invoke(object target, MethodInfo m, object[] args)
+        // Like Unity, an exception in a message is logged and the frame goes on.
+        private static object Invoke(MonoBehaviour mb, MethodInfo m)
         {
             if (m == null) return null;
-            try { return m.Invoke(target, args); }
+            try { return m.Invoke(mb, null); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             return null;
-        }
-
-        // Calls a method by name (Invoke, SendMessage, StartCoroutine(string)).
-        internal static object Call(object target, string name, object value)
-        {
-            MethodInfo m = value != null ? FindMethod(target.GetType(), name, new[] { value.GetType() }) : null;
-            if (m != null) return Invoke(target, m, new[] { value });
-            m = FindMethod(target.GetType(), name, Type.EmptyTypes);
-            return Invoke(target, m, null);
         }
 
         private static void CallStart(MonoBehaviour mb)
         {
             mb.started = true;
-            if (Send(mb, Msg.Start) is IEnumerator routine && mb.isActiveAndEnabled) mb.StartCoroutine(routine);
+            if (Send(mb, Msg.Start) is IEnumerator routine && mb.live) mb.StartCoroutine(routine);
         }
 
         private static void Phase(Msg msg)
@@ -119,7 +97,7 @@ namespace UnityEngine
                 MethodInfo m = Messages(mb.GetType())[(int)msg];
                 if (!mb.started) CallStart(mb);
                 if (msg == Msg.OnGUI) GUI.ResetState();
-                if (m != null && mb.live && !mb.destroyed) Invoke(mb, m, null);
+                if (mb.live && !mb.destroyed) Invoke(mb, m);
             }
         }
 
@@ -155,16 +133,7 @@ namespace UnityEngine
             foreach (Transform child in go.transform.children.ToArray()) Refresh(child.gameObject);
         }
 
-        internal static object Create(Type type)
-        {
-            try { return Activator.CreateInstance(type, true); }
-            catch (MissingMethodException)
-            {
-                object o = RuntimeHelpers.GetUninitializedObject(type);
-                Object.InitUninitialized((Object)o);
-                return o;
-            }
-        }
+        internal static object Create(Type type) => Activator.CreateInstance(type, true);
 
         // Coroutines ----------------------------------------------------------------------------------
 
@@ -267,7 +236,6 @@ namespace UnityEngine
                 foreach (Component c in g.components) c.destroyed = true;
                 g.destroyed = true;
             }
-            kept.Remove(go);
         }
 
         private static void Collect(GameObject go, List<GameObject> into)
@@ -284,7 +252,7 @@ namespace UnityEngine
 
         // Instantiate ---------------------------------------------------------------------------------
 
-        internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        internal static Object Clone(Object original, Transform parent, Vector3? pos, Quaternion? rot)
         {
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
@@ -300,7 +268,7 @@ namespace UnityEngine
 
             Transform t = copy.transform;
             if (parent != null) t.SetParentRaw(parent);
-            if (parent == null || worldStays)
+            else
             {
                 t.position = src.transform.position;
                 t.rotation = src.transform.rotation;
@@ -313,20 +281,13 @@ namespace UnityEngine
 
         private static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
         {
-            GameObject copy = new GameObject(src.name) { layer = src.layer, tag = src.tag, isStatic = src.isStatic };
+            GameObject copy = new GameObject(src.name) { tag = src.tag };
             copy.SetActiveRaw(src.activeSelf);
             map[src] = copy;
-            Transform st = src.transform;
-            if (st is RectTransform srt)
-            {
-                RectTransform rt = RectTransform.Replace(copy);
-                rt.anchorMin = srt.anchorMin; rt.anchorMax = srt.anchorMax; rt.pivot = srt.pivot; rt.sizeDelta = srt.sizeDelta;
-                rt.offsetMin = srt.offsetMin; rt.offsetMax = srt.offsetMax;
-            }
-            Transform ct = copy.transform;
-            ct.localPos = st.localPos;
-            ct.localRot = st.localRot;
-            ct.localScl = st.localScl;
+            Transform st = src.transform, ct = copy.transform;
+            ct.localPosition = st.localPosition;
+            ct.localRotation = st.localRotation;
+            ct.localScale = st.localScale;
             map[st] = ct;
             foreach (Component c in src.components)
             {
@@ -347,17 +308,16 @@ namespace UnityEngine
         private static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map)
         {
             if (src is Behaviour sb) ((Behaviour)dst).isEnabled = sb.isEnabled;
-            for (Type t = src.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
-                CopyDeclared(t, src, dst, map, 0);
+            CopyFields(src, dst, typeof(MonoBehaviour), map, 0);
         }
 
-        private static void CopyDeclared(Type t, object src, object dst, Dictionary<Object, Object> map, int depth)
+        // Every field declared below stop, but readonly, [NonSerialized] and delegate ones (the copy keeps its own).
+        private static void CopyFields(object src, object dst, Type stop, Dictionary<Object, Object> map, int depth)
         {
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-                f.SetValue(dst, CopyValue(f.GetValue(src), map, depth));
-            }
+            for (Type t = src.GetType(); t != stop && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+                        f.SetValue(dst, CopyValue(f.GetValue(src), map, depth + 1));
         }
 
         // Object references into the copied hierarchy point at the copies; lists, arrays and [Serializable] classes are copied.
@@ -391,12 +351,11 @@ namespace UnityEngine
                 foreach (object e in (IEnumerable)v) add.Invoke(n, new[] { CopyValue(e, map, depth + 1) });
                 return n;
             }
-            if (depth < 8 && (t.Attributes & TypeAttributes.Serializable) != 0 && !(v is Delegate) && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System"))
+            if (depth < 8 && (t.Attributes & TypeAttributes.Serializable) != 0 && !(t.Namespace ?? "").StartsWith("System")
+                && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
             {
-                object n = RuntimeHelpers.GetUninitializedObject(t);
-                for (Type b = t; b != null && b != typeof(object); b = b.BaseType)
-                    foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        f.SetValue(n, CopyValue(f.GetValue(v), map, depth + 1));
+                object n = Activator.CreateInstance(t, true);
+                CopyFields(v, n, typeof(object), map, depth);
                 return n;
             }
             return v;
@@ -404,12 +363,11 @@ namespace UnityEngine
 
         // Finding -------------------------------------------------------------------------------------
 
-        internal static IEnumerable<Object> FindAll(Type type, bool includeInactive)
+        internal static IEnumerable<Object> FindAll(Type type)
         {
             foreach (GameObject go in objects.ToArray())
             {
-                if (go.destroyed || go.asset || go.transform.root.gameObject.asset) continue;
-                if (!includeInactive && !go.activeInHierarchy) continue;
+                if (!go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) yield return go;
                 foreach (Component c in go.GetComponents(type)) yield return c;
             }
