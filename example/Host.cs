@@ -28,7 +28,7 @@ namespace Example
             }
             started = true;
             GameObject manager = new GameObject("BepInEx_Manager");
-            Engine.Keep(manager);
+            UnityEngine.Object.DontDestroyOnLoad(manager);
             manager.AddComponent<CustomCardsPlugin>();
             Engine.Frame();
             GameHost.CardsLoaded();

@@ -54,7 +54,7 @@ namespace UnboundLib.Cards
         {
             GameObject obj = new GameObject(typeof(T).Name);
             obj.SetActive(false);
-            Engine.Keep(obj);
+            UnityEngine.Object.DontDestroyOnLoad(obj);
             CardInfo info = obj.AddComponent<CardInfo>();
             Gun cardGun = obj.AddComponent<Gun>();
             ApplyCardStats stats = obj.AddComponent<ApplyCardStats>();

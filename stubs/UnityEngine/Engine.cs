@@ -37,9 +37,6 @@ namespace UnityEngine
             GUI.Reset();
         }
 
-        // A root object (the plugin's, a card's) that outlives Reset() and scene loads: DontDestroyOnLoad.
-        public static void Keep(GameObject go) => Object.DontDestroyOnLoad(go);
-
         public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
         public static void Frame()
