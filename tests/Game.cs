@@ -42,7 +42,7 @@ namespace Tests
         // The test map opened with the keyboard player joined and both dummies in.
         public void OpenTestMap()
         {
-            Do("frames 70", "click TEST MAP", "frames 10", "key Space", "frames 60");
+            Do("frames 70", "click TEST MAP", "frames 10", "key Space", "frames 60", "click Cards", "click You");
         }
     }
 
