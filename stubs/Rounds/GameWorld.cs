@@ -1,6 +1,7 @@
 // Stand-in for ROUNDS' scenes and assets: the "Main" scene (managers, camera, main menu), the levels, the "4 Map Objects" prefabs and the game's own cards.
 using System.Collections.Generic;
 using Photon.Pun;
+using Sonigon;
 using TMPro;
 using UnboundLib.Utils;
 using UnityEngine;
@@ -25,7 +26,10 @@ public static class GameWorld
         Resources.Register("", playerPrefab);
         foreach (string name in new[] { "box", "box_medium", "box_destructible", "box_destructible_small", "box_big", "ball_big" })
         {
-            Resources.Register("4 Map Objects", MapObject(name));
+            // built inactive, then an active asset like a Unity prefab (copies start active)
+            GameObject prefab = MapObject(name);
+            Resources.Register("4 Map Objects", prefab);
+            prefab.SetActive(true);
         }
         RegisterVanillaCards();
     }
@@ -145,7 +149,9 @@ public static class GameWorld
     private static void RegisterVanillaCards()
     {
         GameObject grow = Template("A_Grow");
-        grow.AddComponent<TrickShot>();
+        TrickShot trickShot = grow.AddComponent<TrickShot>();
+        trickShot.soundGrowWail = new SoundEvent { name = "Grow wail" };
+        trickShot.soundGrowExplosion = new SoundEvent { name = "Grow explosion" };
         Card("Grow", CardInfo.Rarity.Uncommon, CardThemeColor.CardThemeColorType.TechWhite, "Bullets grow in size and damage the further they travel.",
             Stat("Damage", "Grows", true)).GetComponent<Gun>().objectsToSpawn = new[] { new ObjectsToSpawn { AddToProjectile = grow } };
 
