@@ -58,7 +58,8 @@ namespace Example
                     case "menu": GameHost.ToMenu(); Engine.Frame(); return "";
                     case "status": return Status();
                     case "screen": return Screen();
-                    default: return "Unknown command '" + words[0] + "'. Commands: frames, key, click, versus, hold, release, aim, pick, mouse, menu, status, screen.";
+                    case "type": return Type(words);
+                    default: return "Unknown command '" + words[0] + "'. Commands: frames, key, click, versus, hold, release, aim, pick, mouse, menu, status, screen, type.";
                 }
             }
             catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
@@ -108,6 +109,17 @@ namespace Example
                 return "Nothing on screen shows '" + text + "'.";
             }
             button.onClick.Invoke();
+            Engine.Frame();
+            return "";
+        }
+
+        // Types into the panel's text field shown with that label ("type Search blood").
+        private static string Type(string[] words)
+        {
+            if (!GUI.Type(words[1], string.Join(" ", words.Skip(2))))
+            {
+                return "No field '" + words[1] + "' on screen.";
+            }
             Engine.Frame();
             return "";
         }
@@ -171,7 +183,9 @@ namespace Example
 
         public static string Status()
         {
+            // the joined players, then any others in play (such as Doubling cherry copies)
             List<Player> players = PlayerManager.instance == null ? new List<Player>() : PlayerManager.instance.players.Where(p => p != null).ToList();
+            players.AddRange(UnityEngine.Object.FindObjectsOfType<Player>().Except(players));
             if (players.Count == 0)
             {
                 return "Nobody has joined.";
@@ -183,7 +197,7 @@ namespace Example
                 string cards = d.currentCards.Count == 0 ? "no cards" : "cards: " + string.Join(", ", d.currentCards.Select(c => c.cardName));
                 return string.Format(Inv, "Player {0} (team {1}{2}): at ({3:0.##}, {4:0.##}), HP {5:0.#}/{6:0.#}, {7}, {8}; damage x{9:0.###}, attack speed {10:0.###}s, move x{11:0.###}, jump x{12:0.###}, regen {13:0.#}/s",
                     p.playerID, p.teamID, d.playerActions == null ? ", no controls" : "", p.transform.position.x, p.transform.position.y,
-                    d.health, d.maxHealth, d.dead ? "dead" : p.gameObject.activeInHierarchy ? "alive" : "out of play", cards,
+                    d.health, d.maxHealth, d.dead ? "dead" : !p.gameObject.activeInHierarchy ? "out of play" : p.GetComponent<SpriteRenderer>().enabled ? "alive" : "alive, unseen", cards,
                     gun.damage, gun.attackSpeed, d.stats.movementSpeed, d.stats.jump, d.healthHandler.regeneration);
             }));
         }

@@ -107,7 +107,7 @@ namespace UnboundLib.GameModes
 
     // A local match: GameStart, then per point a pick phase (PickStart, each player's pick in turn,
     // PickEnd), a new level (players at its spawn points), PointStart, BattleStart (battle on) until at
-    // most one team is alive, PointEnd (battle off), everyone revived; GameEnd after PointsPerGame points.
+    // most one team is alive, PointEnd (battle off), everyone revived and held still till the next point; GameEnd after PointsPerGame points.
     // It runs on a kept object, so loading levels doesn't stop it; loading "Main" (the menu) does.
     public class VersusHandler : IGameModeHandler
     {
@@ -186,6 +186,7 @@ namespace UnboundLib.GameModes
                 if (PointsPlayed < PointsPerGame)
                 {
                     PlayerManager.instance.RevivePlayers();
+                    PlayerManager.instance.SetPlayersSimulated(false);
                 }
             }
             phase = "GameEnd";
