@@ -88,6 +88,7 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             before = now;
+            before.ExceptWith(once); // pressed again: it was let go in between
             now = new HashSet<KeyCode>(held);
             now.UnionWith(once);
             once.Clear();

@@ -149,6 +149,7 @@ namespace CustomCards.Testing
             m.size = 20f;
 
                         Collider2D template = FindGroundTemplate(m);
+            string templateName = template != null ? template.name : "box prefab";
             GameObject fl = template != null
                 ? CloneAsFloor(template.gameObject, m.transform)
                 : FloorFromBoxPrefab(m.transform);
@@ -177,7 +178,7 @@ namespace CustomCards.Testing
             propByName.Clear();
             m.mapIsReadyAction += SpawnProps;
             CustomCardsPlugin.Log.LogInfo("Test map: built from '" + scene.name + "' using floor template '"
-                + (template != null ? template.name : "box prefab") + "'.");
+                + templateName + "'.");
         }
 
         /// <summary>
