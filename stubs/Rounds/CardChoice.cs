@@ -17,8 +17,6 @@ public class CardChoice : MonoBehaviour
 
     public int cardsToOffer = 5;
     public float pickTime = 1f;
-    public bool IsPicking;
-    public int pickrID = -1;
     public List<GameObject> spawnedCards = new List<GameObject>();
 
     private void Awake()
@@ -50,8 +48,6 @@ public class CardChoice : MonoBehaviour
         {
             yield break;
         }
-        IsPicking = true;
-        pickrID = pickerID;
         UIHandler.instance.ShowPicker(pickerID, pType);
         CardChoiceVisuals.instance.Show(PlayerManager.instance.players.IndexOf(player), true);
 
@@ -83,8 +79,6 @@ public class CardChoice : MonoBehaviour
         spawnedCards.Clear();
         UIHandler.instance.StopShowPicker();
         CardChoiceVisuals.instance.Hide();
-        IsPicking = false;
-        pickrID = -1;
         yield return null;
     }
 

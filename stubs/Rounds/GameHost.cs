@@ -87,10 +87,4 @@ public static class GameHost
         }
         return shown;
     }
-
-    // Who is picking now (-1: nobody).
-    public static int Picking()
-    {
-        return CardChoice.instance != null && CardChoice.instance.IsPicking ? CardChoice.instance.pickrID : -1;
-    }
 }

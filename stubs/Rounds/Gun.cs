@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;
+using UnboundLib.Extensions;
 
 // On a player: its gun. On a card: what the card multiplies (1) or adds (0) to the player's gun.
 public class Gun : MonoBehaviour

@@ -10,7 +10,6 @@ public class Player : MonoBehaviour
     public int playerID;
     public int teamID;
     public CharacterData data;
-    private int m_colorID;
 
     // Joins the game's player list (the mod skips this for Doubling cherry copies).
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -25,17 +24,6 @@ public class Player : MonoBehaviour
     public void AssignTeamID(int ID)
     {
         teamID = ID;
-    }
-
-    public void AssignColorID(int ID)
-    {
-        m_colorID = ID;
-        SetTeamColor.TeamColorThis(gameObject, PlayerSkinBank.GetPlayerSkinColors(ID));
-    }
-
-    public int colorID()
-    {
-        return m_colorID;
     }
 
     // The face is cosmetic; there is none to load here.

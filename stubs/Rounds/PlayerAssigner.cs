@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using InControl;
 using UnityEngine;
+using UnboundLib.Extensions;
 
 public class PlayerAssigner : MonoBehaviour
 {

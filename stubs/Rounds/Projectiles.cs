@@ -121,7 +121,6 @@ public class ProjectileHit : MonoBehaviour
     public PhotonView view;
     public List<ObjectsToSpawn> objectsToSpawn = new List<ObjectsToSpawn>();
     public List<RayHitEffect> effects = new List<RayHitEffect>();
-    public Action hitAction;
     public Action<HitInfo> hitActionWithData;
 
     private bool hasControl = true;
@@ -134,11 +133,6 @@ public class ProjectileHit : MonoBehaviour
         view = GetComponent<PhotonView>();
         hasControl = view == null || view.IsMine;
         effects = new List<RayHitEffect>(GetComponentsInChildren<RayHitEffect>(true));
-    }
-
-    public void AddHitAction(Action action)
-    {
-        hitAction += action;
     }
 
     public void AddHitActionWithData(Action<HitInfo> action)
@@ -220,7 +214,6 @@ public class ProjectileHit : MonoBehaviour
                 effect.DoHitEffect(hit);
             }
         }
-        hitAction?.Invoke();
         hitActionWithData?.Invoke(hit);
         End();
     }

@@ -63,6 +63,7 @@ namespace UnboundLib.Extensions
         public static void AssignColorID(this Player player, int colorID)
         {
             colorIDs.AddOrUpdate(player, new StrongBox<int>(colorID));
+            SetTeamColor.TeamColorThis(player.gameObject, PlayerSkinBank.GetPlayerSkinColors(colorID));
         }
     }
 }

@@ -70,13 +70,11 @@ namespace UnityEngine
 
     public static class Input
     {
-        private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), once = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> once = new HashSet<KeyCode>();
         private static HashSet<KeyCode> now = new HashSet<KeyCode>(), before = new HashSet<KeyCode>();
         public static Vector3 mousePosition { get; private set; }
 
-        // Host side: held keys stay down until released; a pressed key is down for the next frame only.
-        public static void Hold(KeyCode key) => held.Add(key);
-        public static void Release(KeyCode key) => held.Remove(key);
+        // Host side: a pressed key is down for the next frame only.
         public static void Press(KeyCode key) => once.Add(key);
         public static void SetMouse(Vector3 position) => mousePosition = position;
 
@@ -89,14 +87,12 @@ namespace UnityEngine
         {
             before = now;
             before.ExceptWith(once); // pressed again: it was let go in between
-            now = new HashSet<KeyCode>(held);
-            now.UnionWith(once);
+            now = new HashSet<KeyCode>(once);
             once.Clear();
         }
 
         internal static void Reset()
         {
-            held.Clear();
             once.Clear();
             now = new HashSet<KeyCode>();
             before = new HashSet<KeyCode>();

@@ -73,8 +73,6 @@ namespace UnityEngine.SceneManagement
             building = null;
         }
 
-        public static Scene GetActiveScene() => new Scene(active);
-
         // At once: Single unloads every loaded scene (not DontDestroyOnLoad's) and makes the new one active; Additive adds it.
         public static void LoadScene(string name, LoadSceneMode mode = LoadSceneMode.Single)
         {
