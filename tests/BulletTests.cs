@@ -116,5 +116,26 @@ namespace Tests
             game.Do("frames 30");
             Assert.True(gunSide() > 0f);
         }
+
+        [Fact]
+        public void NormalizeLeavesTheTeslaArcOfItsHitAlone()
+        {
+            // the bullet hits the prop; rescaled by two Normalize, the arc would take 55
+            game.Do("click Normalize", "click Normalize", "click Tesla", "click Tesla", "click Tesla", "click Tesla", "aim 0 -1 0.3", "hold 0 fire", "release 0 fire");
+            Until(() => Bullets(0).Length == 0);
+            Assert.Equal(72.5f, Hp(2), 2);
+        }
+
+        [Fact]
+        public void PiercerBulletsMeetingAtAShallowAnglePass()
+        {
+            // a high lob, then a flatter one that catches it at about 25°
+            game.Do("click Piercer", "aim 0 0.42 0.91", "hold 0 fire", "release 0 fire", "frames 21", "aim 0 0.53 0.85", "hold 0 fire", "release 0 fire");
+            ProjectileHit[] b = Bullets(0);
+            float[] vx = b.Select(x => x.GetComponent<MoveTransform>().velocity.x).ToArray();
+            game.Do("frames 100");
+            Assert.All(b, x => Assert.True(x != null));
+            Assert.Equal(vx, b.Select(x => x.GetComponent<MoveTransform>().velocity.x));
+        }
     }
 }

@@ -184,5 +184,18 @@ namespace Tests
             game.Do("frames 360");
             Assert.True(game.Player(0).data.dead);
         }
+
+        [Fact]
+        public void TranscendenceAtZeroUsesARespawnAndComesBack()
+        {
+            Dummies(false);
+            Player you = game.Player(0);
+            you.data.stats.remainingRespawns = 1;
+            game.Do("click Cards", "click Transcendence", "frames 420");
+            Assert.True(you.data.dead);
+            Assert.Equal(0, you.data.stats.remainingRespawns);
+            game.Do("frames 130");
+            Assert.False(you.data.dead);
+        }
     }
 }

@@ -135,5 +135,30 @@ namespace Tests
                 Assert.Equal(i == 3 ? v : 1 + v / 100, i == 3 ? after[i] - before[i] : after[i] / before[i], 2);
             }
         }
+
+        [Fact]
+        public void TreasureMarkersAndChestsGoAtPointEnd()
+        {
+            game.Fresh(2);
+            Join("pick 0 Treasure map", "pick 1 Treasure map", "versus", "frames 160", "hold 0 right", "frames 160", "release 0 right");
+            Assert.NotNull(GameObject.Find("CustomCards_TreasureX"));
+            Assert.NotNull(GameObject.Find("CustomCards_TreasureChest"));
+            game.Do("aim 0 1 0", "hold 0 fire", "frames 30");
+            Assert.Null(GameObject.Find("CustomCards_TreasureX"));
+            Assert.Null(GameObject.Find("CustomCards_TreasureChest"));
+        }
+
+        [Fact]
+        public void BloodthirstyChargeEndsWhenTheNextPointStarts()
+        {
+            // three Greeds bring four Bloodthirsty: the kill's 4 s charge outlasts the 3 s between points
+            Join("pick 0 Greed", "versus", "frames 30");
+            foreach (string card in new[] { "Greed", "Greed", "Bloodthirsty", "Bloodthirsty", "Bloodthirsty", "Bloodthirsty" })
+            {
+                game.Do("pick 0 " + card, "frames 76");
+            }
+            game.Do("frames 140", "aim 0 1 0.08", "hold 0 fire", "frames 30", "release 0 fire", "frames 280");
+            Assert.Equal(-18f, game.Player(0).transform.position.x, 1);
+        }
     }
 }
