@@ -48,7 +48,6 @@ public class CardChoice : MonoBehaviour
         {
             yield break;
         }
-        UIHandler.instance.ShowPicker(pickerID, pType);
         CardChoiceVisuals.instance.Show(PlayerManager.instance.players.IndexOf(player), true);
 
         CardInfo wanted;

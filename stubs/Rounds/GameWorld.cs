@@ -140,7 +140,7 @@ public static class GameWorld
         if (name.Contains("destructible"))
         {
             Damagable damagable = go.AddComponent<Damagable>();
-            damagable.maxHP = damagable.currentHP = 50f * size;
+            damagable.currentHP = 50f * size;
         }
         return go;
     }

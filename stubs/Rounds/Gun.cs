@@ -18,7 +18,6 @@ public class Gun : MonoBehaviour
     public float projectielSimulatonSpeed = 1f;
     public float gravity = 1f;
     public float knockback = 1f;
-    public float spread;
     public int numberOfProjectiles;
     public int reflects;
     public int ammo;
@@ -61,8 +60,7 @@ public class Gun : MonoBehaviour
         int count = Mathf.Max(1, numberOfProjectiles);
         for (int i = 0; i < count; i++)
         {
-            float angle = count > 1 ? spread * 30f * (2f * i / (count - 1) - 1f) : 0f;
-            Vector3 dir = Quaternion.Euler(0f, 0f, angle) * aim;
+            Vector3 dir = aim;
             GameObject bullet = Bullets.Make(new Vector3(from.x, from.y, 0f), dir);
             ProjectileInit init = bullet.GetComponent<ProjectileInit>();
             if (i == 0 && useAmmo)
@@ -121,10 +119,6 @@ public class Gun : MonoBehaviour
                 GameObject added = Instantiate(spawn.AddToProjectile, obj.transform);
                 added.transform.position = obj.transform.position;
                 added.transform.rotation = obj.transform.rotation;
-                if (spawn.scaleStacks)
-                {
-                    added.transform.localScale *= 1f + spawn.stacks * spawn.scaleStackM;
-                }
                 added.SetActive(true);
             }
             if (spawn.effect != null)

@@ -7,7 +7,6 @@ using UnityEngine;
 // Anything bullets and explosions can damage. Used as is (with its own health pool) by destructible map objects.
 public class Damagable : MonoBehaviour
 {
-    public float maxHP = 100f;
     public float currentHP = 100f;
 
     public virtual void CallTakeDamage(Vector2 damage, Vector2 position, GameObject damagingWeapon = null, Player damagingPlayer = null, bool lethal = true)
@@ -162,7 +161,6 @@ public class Block : MonoBehaviour
     public Action<BlockTrigger.BlockTriggerType> BlockAction;
     public float cooldown = 4f;
     public float cdMultiplier = 1f;
-    public float cdAdd;
     public float counter = 1000f;
     public float sinceBlock = 1000f;
 
@@ -192,7 +190,7 @@ public class Block : MonoBehaviour
 
     public float Cooldown()
     {
-        return (cooldown + cdAdd) * cdMultiplier;
+        return cooldown * cdMultiplier;
     }
 
     public bool IsBlocking()

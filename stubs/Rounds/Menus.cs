@@ -5,9 +5,8 @@ public class UIHandler : MonoBehaviour
 {
     public static UIHandler instance;
 
-    // What the join-game text shows now (null when hidden), and whose pick the picker shows (-1: none).
+    // What the join-game text shows now (null when hidden).
     public string joinGameText;
-    public int shownPicker = -1;
 
     private void Awake()
     {
@@ -24,21 +23,14 @@ public class UIHandler : MonoBehaviour
         joinGameText = null;
     }
 
-    public void ShowPicker(int pickerID, PickerType pickerType)
-    {
-        shownPicker = pickerID;
-    }
-
     public void StopShowPicker()
     {
-        shownPicker = -1;
     }
 }
 
 public class CardChoiceVisuals : MonoBehaviour
 {
     public static CardChoiceVisuals instance;
-    public bool isShowing;
 
     private void Awake()
     {
@@ -47,12 +39,10 @@ public class CardChoiceVisuals : MonoBehaviour
 
     public void Show(int pickerIndex = 0, bool animateIn = false)
     {
-        isShowing = true;
     }
 
     public void Hide()
     {
-        isShowing = false;
     }
 }
 

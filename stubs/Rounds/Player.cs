@@ -90,8 +90,6 @@ public class PlayerAPI : MonoBehaviour
 public class PlayerSkin
 {
     public Color color;
-    public Color backgroundColor;
-    public string winText;
 }
 
 public static class PlayerSkinBank
@@ -104,12 +102,10 @@ public static class PlayerSkinBank
         new Color(0.3f, 0.85f, 0.35f),
     };
 
-    private static readonly string[] Names = { "ORANGE", "BLUE", "RED", "GREEN" };
-
     public static PlayerSkin GetPlayerSkinColors(int team)
     {
         int i = ((team % Colors.Length) + Colors.Length) % Colors.Length;
-        return new PlayerSkin { color = Colors[i], backgroundColor = Colors[i] * 0.5f, winText = Names[i] + " WINS" };
+        return new PlayerSkin { color = Colors[i] };
     }
 }
 

@@ -13,7 +13,6 @@ public class HitInfo
     public Vector2 normal;
     public Collider2D collider;
     public Transform transform;
-    public Rigidbody2D rigidbody;
 }
 
 public enum HasToReturn
@@ -169,7 +168,6 @@ public class ProjectileHit : MonoBehaviour
         PhotonView targetView = viewID != -1 ? PhotonNetwork.GetPhotonView(viewID) : null;
         hit.collider = FindCollider(targetView, colliderID);
         hit.transform = targetView != null ? targetView.transform : hit.collider != null ? hit.collider.transform : null;
-        hit.rigidbody = hit.collider != null ? hit.collider.attachedRigidbody : null;
         HealthHandler health = hit.transform != null ? hit.transform.GetComponent<HealthHandler>() : null;
 
         if (isAllowedToSpawnObjects)
@@ -310,7 +308,7 @@ public class RayCastTrail : MonoBehaviour
             {
                 continue;
             }
-            HitInfo info = new HitInfo { point = hit.point, normal = hit.normal, collider = hit.collider, transform = hit.collider.transform, rigidbody = hit.collider.attachedRigidbody };
+            HitInfo info = new HitInfo { point = hit.point, normal = hit.normal, collider = hit.collider, transform = hit.collider.transform };
             if (projectile.Hit(info))
             {
                 return;
@@ -390,7 +388,6 @@ public class SpawnedAttack : MonoBehaviour
 {
     public Player spawner;
     public PhotonView view;
-    public int attackLevel;
 }
 
 // A gun's (or card's) extra: an object put on each bullet, and/or an effect spawned where it hits.
@@ -399,12 +396,6 @@ public class ObjectsToSpawn
 {
     public GameObject effect;
     public GameObject AddToProjectile;
-    public float normalOffset;
-    public int numberOfSpawns = 1;
-    public bool spawnAsChild;
-    public bool scaleFromDamage;
-    public bool scaleStacks;
-    public float scaleStackM = 0.5f;
     public int stacks;
 
     public static GameObject[] SpawnObject(Transform spawnerTransform, HitInfo hit, ObjectsToSpawn objectToSpawn, HealthHandler playerHealth, PlayerSkin team, float damage = 55f, SpawnedAttack spawnedAttack = null, bool wasBlocked = false)
@@ -413,38 +404,19 @@ public class ObjectsToSpawn
         {
             return new GameObject[0];
         }
-        GameObject[] made = new GameObject[Mathf.Max(1, objectToSpawn.numberOfSpawns)];
-        for (int i = 0; i < made.Length; i++)
+        GameObject go = Object.Instantiate(objectToSpawn.effect, hit.point, Quaternion.identity);
+        SpawnedAttack attack = go.GetComponent<SpawnedAttack>();
+        if (attack == null)
         {
-            Vector3 at = hit.point + hit.normal * objectToSpawn.normalOffset;
-            GameObject go = Object.Instantiate(objectToSpawn.effect, at, Quaternion.identity);
-            if (objectToSpawn.spawnAsChild && hit.transform != null)
-            {
-                go.transform.SetParent(hit.transform, true);
-            }
-            if (objectToSpawn.scaleFromDamage)
-            {
-                go.transform.localScale *= damage / Gun.BaseDamage;
-            }
-            if (objectToSpawn.scaleStacks)
-            {
-                go.transform.localScale *= 1f + objectToSpawn.stacks * objectToSpawn.scaleStackM;
-            }
-            SpawnedAttack attack = go.GetComponent<SpawnedAttack>();
-            if (attack == null)
-            {
-                attack = go.AddComponent<SpawnedAttack>();
-            }
-            if (spawnedAttack != null)
-            {
-                attack.spawner = spawnedAttack.spawner;
-                attack.attackLevel = spawnedAttack.attackLevel;
-            }
-            SetTeamColor.TeamColorThis(go, team);
-            go.SetActive(true);
-            made[i] = go;
+            attack = go.AddComponent<SpawnedAttack>();
         }
-        return made;
+        if (spawnedAttack != null)
+        {
+            attack.spawner = spawnedAttack.spawner;
+        }
+        SetTeamColor.TeamColorThis(go, team);
+        go.SetActive(true);
+        return new[] { go };
     }
 }
 
@@ -512,7 +484,6 @@ public class Explosion : MonoBehaviour
     public bool ignoreTeam;
     public bool scaleDmg = true;
     public bool scaleRadius = true;
-    public bool scaleForce = true;
 
     private SpawnedAttack spawned;
 
@@ -533,7 +504,7 @@ public class Explosion : MonoBehaviour
         float scale = transform.localScale.x;
         float radius = range * (scaleRadius ? scale : 1f);
         float dmg = damage * (scaleDmg ? scale : 1f);
-        float push = force * (scaleForce ? scale : 1f);
+        float push = force * scale;
         Player spawner = spawned != null ? spawned.spawner : null;
         Vector2 center = transform.position;
         HashSet<Object> done = new HashSet<Object>();

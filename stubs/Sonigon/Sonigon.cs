@@ -17,12 +17,10 @@ namespace Sonigon
     public class SoundParameterIntensity : SoundParameterBase
     {
         public float intensity;
-        public UpdateMode updateMode;
 
         public SoundParameterIntensity(float intensity = 1f, UpdateMode updateMode = UpdateMode.Once)
         {
             this.intensity = intensity;
-            this.updateMode = updateMode;
         }
     }
 

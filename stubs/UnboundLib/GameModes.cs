@@ -114,11 +114,8 @@ namespace UnboundLib.GameModes
         public static int PointsPerGame = 3;
 
         private VersusMatch match;
-        private string phase;
 
         public string Name => "Versus";
-        // What the match is doing now ("Idle" when no match runs).
-        public string Phase => match != null ? phase : "Idle";
         public int PointsPlayed { get; private set; }
 
         public VersusHandler()
@@ -163,17 +160,14 @@ namespace UnboundLib.GameModes
         {
             GameManager.instance.isPlaying = true;
             GameManager.instance.battleOngoing = false;
-            phase = "GameStart";
             yield return GameModeManager.TriggerHook(GameModeHooks.HookGameStart);
             while (PointsPlayed < PointsPerGame)
             {
                 yield return PickPhase();
                 yield return NewLevel();
                 PlayerManager.instance.SetPlayersSimulated(true);
-                phase = "PointStart";
                 yield return GameModeManager.TriggerHook(GameModeHooks.HookPointStart);
                 GameManager.instance.battleOngoing = true;
-                phase = "Battle";
                 yield return GameModeManager.TriggerHook(GameModeHooks.HookBattleStart);
                 while (TeamsAlive() > 1)
                 {
@@ -181,7 +175,6 @@ namespace UnboundLib.GameModes
                 }
                 GameManager.instance.battleOngoing = false;
                 PointsPlayed++;
-                phase = "PointEnd";
                 yield return GameModeManager.TriggerHook(GameModeHooks.HookPointEnd);
                 if (PointsPlayed < PointsPerGame)
                 {
@@ -189,15 +182,12 @@ namespace UnboundLib.GameModes
                     PlayerManager.instance.SetPlayersSimulated(false);
                 }
             }
-            phase = "GameEnd";
             yield return GameModeManager.TriggerHook(GameModeHooks.HookGameEnd);
             GameManager.instance.isPlaying = false;
-            phase = "Over";
         }
 
         private IEnumerator PickPhase()
         {
-            phase = "Pick";
             yield return GameModeManager.TriggerHook(GameModeHooks.HookPickStart);
             List<Player> players = PlayerManager.instance.players.Where(p => p != null).ToList();
             for (int i = 0; i < players.Count; i++)
