@@ -97,6 +97,22 @@ namespace Tests
         }
 
         [Fact]
+        public void TwoTeslaCardsArcOnSomeHitsAndNotOnOthers()
+        {
+            // 60%: each bullet rolls on its own view id
+            game.Do("click Tesla", "click Tesla", "aim 0 -1 0.3", "click Tools");
+            int arcs = 0;
+            for (int i = 0; i < 8; i++)
+            {
+                game.Do("click Reset physics objects", "frames 10", "hold 0 fire", "release 0 fire");
+                Until(() => Bullets(0).Length == 0);
+                arcs += UnityEngine.Object.FindObjectsOfType<LineRenderer>().Length > 0 ? 1 : 0;
+                game.Do("frames 20");
+            }
+            Assert.InRange(arcs, 2, 6);
+        }
+
+        [Fact]
         public void TopsyTurvySwapsButtonsAndHandsUntilTheNextUnblockedHit()
         {
             Player you = game.Player(0);

@@ -545,6 +545,8 @@ internal static class Bullets
         GameObject bullet = new GameObject("Bullet");
         bullet.transform.position = position;
         bullet.transform.rotation = Quaternion.LookRotation(direction, Vector3.forward);
+        // a network object: its view gets an id of its own
+        bullet.AddComponent<PhotonView>();
         bullet.AddComponent<ProjectileHit>();
         bullet.AddComponent<MoveTransform>();
         bullet.AddComponent<RayCastTrail>();
