@@ -43,7 +43,6 @@ namespace BepInEx
         public enum DependencyFlags
         {
             HardDependency = 1,
-            SoftDependency = 2,
         }
 
         public BepInDependency(string DependencyGUID, DependencyFlags Flags = DependencyFlags.HardDependency)
@@ -64,7 +63,6 @@ namespace BepInEx.Logging
 {
     public enum LogLevel
     {
-        Error = 2,
         Warning = 4,
         Info = 16,
     }
@@ -97,7 +95,6 @@ namespace BepInEx.Logging
             Console.Out.WriteLine(line);
         }
 
-        public void LogError(object data) => Log(LogLevel.Error, data);
         public void LogWarning(object data) => Log(LogLevel.Warning, data);
         public void LogInfo(object data) => Log(LogLevel.Info, data);
     }

@@ -40,7 +40,6 @@ namespace ModdingUtils.MonoBehaviours
         public BlockModifier blockModifier = new BlockModifier();
         public HealthHandlerModifier healthHandlerModifier = new HealthHandlerModifier();
 
-        public Player player;
         public CharacterData data;
         public Gun gun;
         public GunAmmo gunAmmo;
@@ -48,7 +47,6 @@ namespace ModdingUtils.MonoBehaviours
 
         private void Awake()
         {
-            player = GetComponent<Player>();
             data = GetComponent<CharacterData>();
             gun = data.weaponHandler.gun;
             gunAmmo = gun.GetComponentInChildren<GunAmmo>();

@@ -11,11 +11,7 @@ namespace Photon.Pun
     {
         All,
         Others,
-        MasterClient,
-        AllBuffered,
         OthersBuffered,
-        AllViaServer,
-        AllBufferedViaServer,
     }
 
     public class DefaultPool

@@ -9,12 +9,10 @@ public class ApplyCardStats : MonoBehaviour
     private static readonly Dictionary<Gun, Color> baseColors = new Dictionary<Gun, Color>();
     private Player playerToUpgrade;
 
-    // This card object goes to the player with that ID (or the first player of that team).
+    // This card object goes to the player with that ID.
     public void Pick(int pickerID, bool forcePick = false, PickerType pickerType = PickerType.Player)
     {
-        playerToUpgrade = pickerType == PickerType.Player
-            ? PlayerManager.instance.GetPlayerWithID(pickerID)
-            : PlayerManager.instance.GetPlayersInTeam(pickerID).FirstOrDefault();
+        playerToUpgrade = PlayerManager.instance.GetPlayerWithID(pickerID);
         ApplyStats();
     }
 

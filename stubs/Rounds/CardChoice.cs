@@ -35,15 +35,13 @@ public class CardChoice : MonoBehaviour
     {
         for (int i = 0; i < picks; i++)
         {
-            yield return PickOnce(picketIDToSet, pType);
+            yield return PickOnce(picketIDToSet);
         }
     }
 
-    private IEnumerator PickOnce(int pickerID, PickerType pType)
+    private IEnumerator PickOnce(int pickerID)
     {
-        Player player = pType == PickerType.Player
-            ? PlayerManager.instance.GetPlayerWithID(pickerID)
-            : PlayerManager.instance.GetPlayersInTeam(pickerID).FirstOrDefault();
+        Player player = PlayerManager.instance.GetPlayerWithID(pickerID);
         if (player == null)
         {
             yield break;

@@ -5,7 +5,6 @@ using UnityEngine;
 
 public enum PickerType
 {
-    Team,
     Player
 }
 
@@ -19,11 +18,8 @@ public class CardInfo : MonoBehaviour
     }
 
     public string cardName = "";
-    public string cardDestription = "";
     public Rarity rarity;
     public CardInfoStat[] cardStats = new CardInfoStat[0];
-    public CardThemeColor.CardThemeColorType colorTheme;
-    public GameObject cardArt;
     public bool allowMultiple = true;
     // The registered card an offered copy was made from (null on the registered card itself).
     public CardInfo sourceCard;
@@ -46,7 +42,6 @@ public class CardThemeColor
         DefensiveBlue,
         TechWhite,
         EvilPurple,
-        PoisonGreen,
         NatureBrown,
         ColdBlue,
         MagicPink

@@ -23,7 +23,6 @@ public class GM_Test : MonoBehaviour
     public void StartGame()
     {
         isRunning = true;
-        GameManager.instance.isPlaying = true;
         GameManager.instance.battleOngoing = true;
         PlayerAssigner.instance.playersCanJoin = true;
         MapManager.instance.LoadLevel(MapManager.instance.GetRandomMap());

@@ -9,7 +9,6 @@ public class GameManager : MonoBehaviour
     public static GameManager instance;
     public static bool lockInput;
     public bool battleOngoing;
-    public bool isPlaying;
 
     private void Awake()
     {
@@ -46,11 +45,6 @@ public class PlayerManager : MonoBehaviour
     public Player GetPlayerWithID(int playerID)
     {
         return players.FirstOrDefault(p => p != null && p.playerID == playerID);
-    }
-
-    public Player[] GetPlayersInTeam(int teamID)
-    {
-        return players.Where(p => p != null && p.teamID == teamID).ToArray();
     }
 
     // Every player alive, at full health and in play.

@@ -95,7 +95,6 @@ public static class GameWorld
             GameObject spawn = Child(root, "Spawn " + (i + 1));
             spawn.transform.position = new Vector3(xs[i], -10f, 0f);
             SpawnPoint point = spawn.AddComponent<SpawnPoint>();
-            point.ID = i;
             point.TEAMID = i % 2;
         }
         GameObject background = new GameObject("Background");
@@ -152,36 +151,34 @@ public static class GameWorld
         TrickShot trickShot = grow.AddComponent<TrickShot>();
         trickShot.soundGrowWail = new SoundEvent { name = "Grow wail" };
         trickShot.soundGrowExplosion = new SoundEvent { name = "Grow explosion" };
-        Card("Grow", CardInfo.Rarity.Uncommon, CardThemeColor.CardThemeColorType.TechWhite, "Bullets grow in size and damage the further they travel.",
+        Card("Grow", CardInfo.Rarity.Uncommon,
             Stat("Damage", "Grows", true)).GetComponent<Gun>().objectsToSpawn = new[] { new ObjectsToSpawn { AddToProjectile = grow } };
 
         GameObject explosion = Template("Explosion_Explosive bullet");
         explosion.AddComponent<Explosion>();
-        Gun explosive = Card("Explosive bullet", CardInfo.Rarity.Rare, CardThemeColor.CardThemeColorType.DestructiveRed, "Bullets explode on impact.",
+        Gun explosive = Card("Explosive bullet", CardInfo.Rarity.Rare,
             Stat("Explosion", "Yes", true), Stat("Attack speed", "-50%", false)).GetComponent<Gun>();
         explosive.objectsToSpawn = new[] { new ObjectsToSpawn { effect = explosion } };
         explosive.attackSpeed = 1.5f;
 
-        Card("Tank", CardInfo.Rarity.Common, CardThemeColor.CardThemeColorType.DefensiveBlue, "More health.",
+        Card("Tank", CardInfo.Rarity.Common,
             Stat("HP", "+100%", true)).GetComponent<CharacterStatModifiers>().health = 2f;
-        Card("Quick shot", CardInfo.Rarity.Common, CardThemeColor.CardThemeColorType.FirepowerYellow, "Faster bullets.",
+        Card("Quick shot", CardInfo.Rarity.Common,
             Stat("Bullet speed", "+150%", true)).GetComponent<Gun>().projectileSpeed = 2.5f;
-        GameObject planning = Card("Careful planning", CardInfo.Rarity.Common, CardThemeColor.CardThemeColorType.TechWhite, "Hit hard, shoot slow.",
+        GameObject planning = Card("Careful planning", CardInfo.Rarity.Common,
             Stat("Damage", "+100%", true), Stat("Attack speed", "-150%", false));
         planning.GetComponent<Gun>().damage = 2f;
         planning.GetComponent<Gun>().attackSpeed = 2.5f;
     }
 
     // A card object as BuildCard makes one (CardInfo, Gun, ApplyCardStats, CharacterStatModifiers, Block, PhotonView), registered.
-    private static GameObject Card(string name, CardInfo.Rarity rarity, CardThemeColor.CardThemeColorType theme, string description, params CardInfoStat[] stats)
+    private static GameObject Card(string name, CardInfo.Rarity rarity, params CardInfoStat[] stats)
     {
         GameObject go = new GameObject(name);
         go.SetActive(false);
         CardInfo info = go.AddComponent<CardInfo>();
         info.cardName = name;
-        info.cardDestription = description;
         info.rarity = rarity;
-        info.colorTheme = theme;
         info.cardStats = stats;
         go.AddComponent<Gun>();
         go.AddComponent<ApplyCardStats>();

@@ -22,7 +22,6 @@ public class Gun : MonoBehaviour
     public int reflects;
     public int ammo;
     public float reloadTime = 1f;
-    public float reloadTimeAdd;
     public float destroyBulletAfter;
     public Color projectileColor = Color.black;
     public ObjectsToSpawn[] objectsToSpawn = new ObjectsToSpawn[0];

@@ -210,8 +210,6 @@ public class BlockTrigger : MonoBehaviour
     {
         Default,
         None,
-        ShieldCharge,
-        Echo,
         Empower
     }
 }

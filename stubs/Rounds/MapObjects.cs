@@ -23,18 +23,8 @@ public class PhotonMapObject : MonoBehaviour
 // The shadow outline of a piece of level geometry.
 public class SFPolygon : MonoBehaviour
 {
-    public Vector2[] verts = new Vector2[0];
-
     public void CopyFromCollider(Collider2D collider)
     {
-        BoxCollider2D box = collider as BoxCollider2D;
-        if (box == null)
-        {
-            return;
-        }
-        Vector2 h = box.size * 0.5f;
-        Vector2 o = box.offset;
-        verts = new[] { o + new Vector2(-h.x, -h.y), o + new Vector2(h.x, -h.y), o + new Vector2(h.x, h.y), o + new Vector2(-h.x, h.y) };
     }
 }
 

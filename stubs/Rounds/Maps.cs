@@ -111,6 +111,5 @@ public class Map : MonoBehaviour
 
 public class SpawnPoint : MonoBehaviour
 {
-    public int ID;
     public int TEAMID;
 }

@@ -7,8 +7,7 @@ public class GeneralInput : MonoBehaviour
     public enum InputType
     {
         Controller,
-        Keyboard,
-        Either
+        Keyboard
     }
 
     public Vector3 direction;

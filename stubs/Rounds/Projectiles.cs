@@ -1,4 +1,4 @@
-// Stand-in for ROUNDS' bullets and what they do: ProjectileHit, MoveTransform, RayCastTrail, ProjectileCollision, hit effects, ObjectsToSpawn, SpawnedAttack, TrickShot (Grow), Explosion.
+// Stand-in for ROUNDS' bullets and what they do: HitInfo, HasToReturn, ProjectileHit, MoveTransform, RayCastTrail, ProjectileCollision, hit effects, RemoveAfterSeconds, ScaleTrailFromDamage, ObjectsToSpawn, SpawnedAttack, TrickShot (Grow's settings), Explosion, the bullet builder.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -17,9 +17,7 @@ public class HitInfo
 
 public enum HasToReturn
 {
-    hasToReturn,
-    canContinue,
-    hasToReturnNow
+    canContinue
 }
 
 // Something a bullet does where it hits.
@@ -69,8 +67,7 @@ public abstract class ProjectileHitSurface : MonoBehaviour
 {
     public enum HasToStop
     {
-        HasToStop,
-        CanKeepGoing
+        HasToStop
     }
 
     public abstract HasToStop HitSurface(HitInfo hit, GameObject projectile);
@@ -244,7 +241,6 @@ public class MoveTransform : MonoBehaviour
     public Vector3 velocity;
     public float gravity = 30f;
     public float simulationSpeed = 1f;
-    public float distanceTravelled;
 
     private void Update()
     {
@@ -252,7 +248,6 @@ public class MoveTransform : MonoBehaviour
         velocity += Vector3.down * gravity * dt;
         Vector3 step = velocity * dt;
         transform.position += step;
-        distanceTravelled += step.magnitude;
         if (velocity != Vector3.zero)
         {
             transform.rotation = Quaternion.LookRotation(velocity, Vector3.forward);
@@ -420,58 +415,13 @@ public class ObjectsToSpawn
     }
 }
 
-// Grow: the bullet's damage grows as it flies, until it has gone removeAt far.
+// Grow's settings on its bullet object (the mod reads them for Balloon).
 public class TrickShot : MonoBehaviour
 {
     public float muiltiplier = 1f;
     public float removeAt = 30f;
     public SoundEvent soundGrowExplosion;
     public SoundEvent soundGrowWail;
-
-    private ProjectileHit projectileHit;
-    private MoveTransform move;
-    private ScaleTrailFromDamage trail;
-
-    private void Start()
-    {
-        projectileHit = GetComponentInParent<ProjectileHit>();
-        move = GetComponentInParent<MoveTransform>();
-        trail = transform.root.GetComponentInChildren<ScaleTrailFromDamage>();
-        if (projectileHit == null || projectileHit.ownPlayer == null)
-        {
-            return;
-        }
-        Transform owner = projectileHit.ownPlayer.transform;
-        if (soundGrowWail != null)
-        {
-            SoundManager.Instance.Play(soundGrowWail, owner);
-        }
-        if (soundGrowExplosion != null)
-        {
-            projectileHit.AddHitActionWithData(hit => SoundManager.Instance.Play(soundGrowExplosion, owner));
-        }
-    }
-
-    private void Update()
-    {
-        if (projectileHit == null || move == null)
-        {
-            return;
-        }
-        if (move.distanceTravelled > removeAt)
-        {
-            Destroy(this);
-            return;
-        }
-        float dt = Time.deltaTime;
-        float factor = 1f + move.velocity.magnitude * dt * dt * transform.localScale.x * muiltiplier;
-        projectileHit.damage *= factor;
-        projectileHit.shake *= factor;
-        if (trail != null)
-        {
-            trail.Rescale();
-        }
-    }
 }
 
 // Damages every Damagable within range and pushes players and bodies away from the centre.

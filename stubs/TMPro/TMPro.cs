@@ -1,4 +1,4 @@
-// Stand-in for TextMeshPro: text components holding their text, size and colour (nothing is drawn).
+// Stand-in for TextMeshPro: text components holding their text and colour (nothing is drawn).
 using UnityEngine.UI;
 
 namespace TMPro
@@ -6,14 +6,9 @@ namespace TMPro
     public class TMP_Text : Graphic
     {
         public string text;
-        public float fontSize = 36f;
     }
 
     public class TextMeshProUGUI : TMP_Text
-    {
-    }
-
-    public class TextMeshPro : TMP_Text
     {
     }
 }

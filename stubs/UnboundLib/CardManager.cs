@@ -8,7 +8,6 @@ namespace UnboundLib.Utils
 {
     public class Card
     {
-        public bool enabled = true;
         public string category;
         public CardInfo cardInfo;
 

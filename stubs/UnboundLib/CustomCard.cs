@@ -8,22 +8,6 @@ namespace UnboundLib.Cards
 {
     public abstract class CustomCard : MonoBehaviour
     {
-        public CardInfo cardInfo;
-        public Gun gun;
-        public ApplyCardStats cardStats;
-        public CharacterStatModifiers statModifiers;
-        public Block block;
-
-        // A copy of a card (one offered in a pick) points at its own components, not the original's.
-        private void Awake()
-        {
-            cardInfo = GetComponent<CardInfo>();
-            gun = GetComponent<Gun>();
-            cardStats = GetComponent<ApplyCardStats>();
-            statModifiers = GetComponent<CharacterStatModifiers>();
-            block = GetComponent<Block>();
-        }
-
         protected abstract string GetTitle();
         protected abstract string GetDescription();
         protected abstract GameObject GetCardArt();
@@ -62,18 +46,10 @@ namespace UnboundLib.Cards
             Block cardBlock = obj.AddComponent<Block>();
             obj.AddComponent<PhotonView>();
             T card = obj.AddComponent<T>();
-            card.cardInfo = info;
-            card.gun = cardGun;
-            card.cardStats = stats;
-            card.statModifiers = modifiers;
-            card.block = cardBlock;
 
             info.cardName = card.GetTitle();
-            info.cardDestription = card.GetDescription();
             info.rarity = card.GetRarity();
             info.cardStats = card.GetStats() ?? new CardInfoStat[0];
-            info.colorTheme = card.GetTheme();
-            info.cardArt = card.GetCardArt();
             info.allowMultiple = true;
             info.sourceCard = info;
             string modName = card.GetModName();

@@ -21,7 +21,6 @@ namespace UnboundLib.GameModes
 
     public interface IGameModeHandler
     {
-        string Name { get; }
         void SetActive(bool active);
         void StartGame();
     }
@@ -85,8 +84,6 @@ namespace UnboundLib.GameModes
     // The game's sandbox: hands on to GM_Test.
     public class SandboxHandler : IGameModeHandler
     {
-        public string Name => "Sandbox";
-
         public void SetActive(bool active)
         {
             if (!active && GM_Test.instance != null)
@@ -115,7 +112,6 @@ namespace UnboundLib.GameModes
 
         private VersusMatch match;
 
-        public string Name => "Versus";
         public int PointsPlayed { get; private set; }
 
         public VersusHandler()
@@ -158,7 +154,6 @@ namespace UnboundLib.GameModes
 
         private IEnumerator Run()
         {
-            GameManager.instance.isPlaying = true;
             GameManager.instance.battleOngoing = false;
             yield return GameModeManager.TriggerHook(GameModeHooks.HookGameStart);
             while (PointsPlayed < PointsPerGame)
@@ -183,7 +178,6 @@ namespace UnboundLib.GameModes
                 }
             }
             yield return GameModeManager.TriggerHook(GameModeHooks.HookGameEnd);
-            GameManager.instance.isPlaying = false;
         }
 
         private IEnumerator PickPhase()

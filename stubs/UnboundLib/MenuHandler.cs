@@ -24,7 +24,6 @@ namespace UnboundLib.Utils.UI
             label.transform.SetParent(obj.transform, false);
             TextMeshProUGUI tmp = label.AddComponent<TextMeshProUGUI>();
             tmp.text = forceUpper ? text.ToUpper() : text;
-            tmp.fontSize = fontSize;
             if (color.HasValue)
             {
                 tmp.color = color.Value;

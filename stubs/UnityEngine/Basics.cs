@@ -45,8 +45,6 @@ namespace UnityEngine
     // Printed as BepInEx prints Unity's own log.
     public static class Debug
     {
-        public static void Log(object message) => Console.WriteLine("[Info   : Unity Log] " + message);
-        public static void LogWarning(object message) => Console.WriteLine("[Warning: Unity Log] " + message);
         public static void LogError(object message) => Console.WriteLine("[Error  : Unity Log] " + message);
         public static void LogException(Exception e) => LogError(e);
     }

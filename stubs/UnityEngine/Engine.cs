@@ -17,7 +17,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<KeyValuePair<Object, double>> doomed = new List<KeyValuePair<Object, double>>();
 
-        private enum Msg { Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnGUI, OnDisable, OnDestroy }
+        private enum Msg { Awake, Start, FixedUpdate, Update, LateUpdate, OnGUI, OnDestroy }
         private static readonly Dictionary<Type, MethodInfo[]> messages = new Dictionary<Type, MethodInfo[]>();
 
         // Host API ------------------------------------------------------------------------------------
@@ -69,21 +69,20 @@ namespace UnityEngine
             return messages[type] = found;
         }
 
-        private static object Send(MonoBehaviour mb, Msg msg) => Invoke(mb, Messages(mb.GetType())[(int)msg]);
+        private static void Send(MonoBehaviour mb, Msg msg) => Invoke(mb, Messages(mb.GetType())[(int)msg]);
 
         // Like Unity, an exception in a message is logged and the frame goes on.
-        private static object Invoke(MonoBehaviour mb, MethodInfo m)
+        private static void Invoke(MonoBehaviour mb, MethodInfo m)
         {
-            if (m == null) return null;
-            try { return m.Invoke(mb, null); }
+            if (m == null) return;
+            try { m.Invoke(mb, null); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-            return null;
         }
 
         private static void CallStart(MonoBehaviour mb)
         {
             mb.started = true;
-            if (Send(mb, Msg.Start) is IEnumerator routine && mb.live) mb.StartCoroutine(routine);
+            Send(mb, Msg.Start);
         }
 
         private static void Phase(Msg msg)
@@ -98,7 +97,7 @@ namespace UnityEngine
             }
         }
 
-        // Awake / OnEnable / OnDisable as the object or behaviour turns on or off.
+        // Awake, and live or not, as the object or behaviour turns on or off.
         internal static void RefreshBehaviour(MonoBehaviour mb, bool active)
         {
             if (mb.destroyed) return;
@@ -108,17 +107,7 @@ namespace UnityEngine
                 Send(mb, Msg.Awake);
                 active = mb.owner.activeInHierarchy;
             }
-            bool should = active && mb.isEnabled && !mb.destroyed;
-            if (should && !mb.live)
-            {
-                mb.live = true;
-                Send(mb, Msg.OnEnable);
-            }
-            else if (!should && mb.live)
-            {
-                mb.live = false;
-                Send(mb, Msg.OnDisable);
-            }
+            mb.live = active && mb.isEnabled && !mb.destroyed;
             if (!active) StopCoroutines(mb);
         }
 
@@ -160,7 +149,6 @@ namespace UnityEngine
             switch (c.wait)
             {
                 case WaitForSeconds _: return Time.timeD + 1e-6 >= c.until;
-                case Coroutine other: return other.done;
                 default: return true;
             }
         }
@@ -210,7 +198,7 @@ namespace UnityEngine
 
         private static void Dying(MonoBehaviour mb)
         {
-            if (mb.live) { mb.live = false; Send(mb, Msg.OnDisable); }
+            mb.live = false;
             StopCoroutines(mb);
             if (mb.awoken) Send(mb, Msg.OnDestroy);
         }
@@ -224,7 +212,7 @@ namespace UnityEngine
             go.transform.SetParentRaw(null);
             foreach (GameObject g in tree)
                 foreach (Component c in g.components.ToArray())
-                    if (c is MonoBehaviour mb && mb.live) { mb.live = false; Send(mb, Msg.OnDisable); }
+                    if (c is MonoBehaviour mb) mb.live = false;
             foreach (GameObject g in tree)
                 foreach (Component c in g.components.ToArray())
                     if (c is MonoBehaviour mb) Dying(mb);
@@ -333,19 +321,6 @@ namespace UnityEngine
             {
                 IList n = (IList)Activator.CreateInstance(t);
                 foreach (object e in (IList)v) n.Add(CopyValue(e, map, depth + 1));
-                return n;
-            }
-            if (v is IDictionary d)
-            {
-                IDictionary n = (IDictionary)Activator.CreateInstance(t);
-                foreach (DictionaryEntry e in d) n[CopyValue(e.Key, map, depth + 1)] = CopyValue(e.Value, map, depth + 1);
-                return n;
-            }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(HashSet<>))
-            {
-                object n = Activator.CreateInstance(t);
-                MethodInfo add = t.GetMethod("Add");
-                foreach (object e in (IEnumerable)v) add.Invoke(n, new[] { CopyValue(e, map, depth + 1) });
                 return n;
             }
             if (depth < 8 && (t.Attributes & TypeAttributes.Serializable) != 0 && !(t.Namespace ?? "").StartsWith("System")

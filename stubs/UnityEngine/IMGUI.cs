@@ -5,9 +5,9 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4, KeyUp = 5, Repaint = 7, Layout = 8 }
+    public enum TextAnchor { UpperCenter = 1, MiddleLeft = 3, MiddleCenter = 4 }
+    public enum FontStyle { Bold = 1 }
+    public enum EventType { MouseDown = 0, KeyDown = 4, Repaint = 7 }
 
     public class GUIStyleState
     {
@@ -239,7 +239,6 @@ namespace UnityEngine
 
     public static class GUILayout
     {
-        public static void Label(string text, params GUILayoutOption[] o) => GUI.DoLabel(text, GUI.skin.label);
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] o) => GUI.DoLabel(text, style);
         public static bool Button(string text, params GUILayoutOption[] o) => GUI.DoButton(text, GUI.skin.button);
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] o) => GUI.DoButton(text, style);

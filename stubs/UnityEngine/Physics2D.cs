@@ -142,7 +142,6 @@ namespace UnityEngine
         public Collider2D collider;
         public Vector2 point, normal;
         public float distance;
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     // Queries go over the enabled colliders of active objects (triggers too), hits sorted by distance.

@@ -33,8 +33,6 @@ namespace UnityEngine
         }
 
         public Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
         public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p)
@@ -51,8 +49,6 @@ namespace UnityEngine
         }
 
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
-        public void SetParent(Transform p) => SetParent(p, true);
 
         // Keeps the world position, rotation and scale when worldPositionStays; (de)activates what the move turns on or off.
         public void SetParent(Transform p, bool worldPositionStays)
