@@ -264,6 +264,8 @@ namespace CustomCards.Effects
         /// </summary>
         private void ApplyCards(Player clone)
         {
+            ModdingUtils.Extensions.CustomEffects.ClearAllReversibleEffects(clone.gameObject);
+            ModdingUtils.Utils.Cards.instance.RemoveAllCardsFromPlayer(clone, false);
             DoublingCherry.ApplyingToClone = true;
             try
             {
