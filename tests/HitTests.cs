@@ -82,7 +82,7 @@ namespace Tests
         {
             game.Do("click One Man Army");
             Dummies(true);
-            game.Do("hold 0 right", "frames 50", "release 0 right");
+            game.Do("hold 0 right", "frames 50", "release 0 right", "frames 10");
             Assert.Contains("One Man Army ×1.3 (1 enemies near)", Shoot(30));
             Player you = game.Player(0);
             RangeRing ring = Object.FindObjectsOfType<RangeRing>().Single();
@@ -190,9 +190,10 @@ namespace Tests
         {
             Dummies(false);
             Player you = game.Player(0);
-            you.data.stats.remainingRespawns = 1;
-            game.Do("click Cards", "click Transcendence", "frames 420");
+            // Phoenix's respawn counts from the next full revive: the sandbox's, 2.5 s after the first death
+            game.Do("click Cards", "click Phoenix", "click Transcendence", "frames 420", "frames 160", "frames 420");
             Assert.True(you.data.dead);
+            Assert.True(you.data.healthHandler.isRespawning);
             Assert.Equal(0, you.data.stats.remainingRespawns);
             game.Do("frames 130");
             Assert.False(you.data.dead);

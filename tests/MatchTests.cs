@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using CustomCards.Effects;
@@ -21,7 +22,7 @@ namespace Tests
         [Fact]
         public void GreedGivesTwoPicksAtOnceThenSkipsALaterPickButNotOthers()
         {
-            game.Fresh(4);
+            game.Fresh(6);
             Join("pick 0 Greed", "pick 1 Careful planning", "versus", "frames 300");
             Assert.Equal(new[] { 3, 1 }, Hands());
             // player 1 wins the point; with this seed player 0's next pick is skipped
@@ -83,6 +84,35 @@ namespace Tests
             string[] two = game.Do("click Doubling cherry", "frames 60", "status").Split('\n');
             Assert.Equal(4, two.Count(l => l.Contains("HP 25/25, alive, cards: Doubling cherry, Doubling cherry; damage x0.25,")));
             if (firing) game.Do("click Dummies", "click Shooting at you", "click Cards");
+        }
+
+        [Fact]
+        public void PlayersComeBackAfterThePicksWithFullHealthAndAFullMagazine()
+        {
+            // the Doubling cherry holder wins the point and its Roulette rolls HP +30% among others
+            Assert.Contains("Player 0 (team 0): at (-18, -11), HP 65/65", Join("pick 0 Doubling cherry", "versus", "frames 175", "pick 0 Roulette",
+                "aim 0 1 0.08", "hold 0 fire", "frames 90", "release 0 fire", "frames 230", "status"));
+            // player 1 kills player 0, whose Roulette, taken while dead, rolls Ammo -1: the next point's first magazine holds two
+            game.Fresh();
+            Join("pick 0 Quick shot", "pick 1 Tank", "versus", "frames 175", "pick 0 Roulette", "aim 1 -1 0.08", "hold 1 fire", "frames 60", "release 1 fire",
+                "frames 250", "aim 0 1 0.08", "hold 0 fire");
+            HashSet<ProjectileHit> shots = new HashSet<ProjectileHit>();
+            for (int i = 0; i < 45; i++)
+            {
+                shots.UnionWith(Object.FindObjectsOfType<ProjectileHit>().Where(b => b.ownPlayer == game.Player(0)));
+                game.Do("frames 1");
+            }
+            Assert.Equal(2, shots.Count);
+        }
+
+        [Fact]
+        public void APhoenixRespawnKeepsThePointGoing()
+        {
+            Join("pick 0 Greed", "versus", "frames 30", "pick 0 Phoenix", "frames 76", "pick 0 Transcendence", "frames 76", "frames 540");
+            Assert.True(game.Player(0).data.dead);
+            game.Do("frames 130");
+            Assert.False(game.Player(0).data.dead);
+            Assert.True(GameManager.instance.battleOngoing);
         }
 
         [Fact]

@@ -28,7 +28,6 @@ namespace Photon.Pun
 
         private static readonly Dictionary<int, PhotonView> views = new Dictionary<int, PhotonView>();
         private static int lastViewID = 1000;
-        private static int lastAllocationFrame;
 
         // The prefab is found by name: a registered one, the player prefab, or "folder/name" in Resources.
         // Like PUN, the copy is made inactive, its views get ids, and then it is activated.
@@ -91,15 +90,14 @@ namespace Photon.Pun
             return true;
         }
 
-        // Ids count up from 1001, skipping live views; they start over when the engine has been reset
-        // (its frame count went back).
+        // Ids count up from 1001, skipping live views; they start over with a fresh game.
+        internal static void ResetViewIDs()
+        {
+            lastViewID = 1000;
+        }
+
         private static int NextViewID()
         {
-            if (Time.frameCount < lastAllocationFrame)
-            {
-                lastViewID = 1000;
-            }
-            lastAllocationFrame = Time.frameCount;
             do
             {
                 lastViewID++;

@@ -103,6 +103,7 @@ public class ApplyCardStats : MonoBehaviour
             data.stats.sizeMultiplier = Scale(data.stats.sizeMultiplier, s.sizeMultiplier, add);
             data.stats.lifeSteal += (add ? 1 : -1) * s.lifeSteal;
             data.stats.numberOfJumps += (add ? 1 : -1) * s.numberOfJumps;
+            data.stats.respawns += (add ? 1 : -1) * s.respawns;
         }
         Block b = card.GetComponent<Block>();
         if (b != null)

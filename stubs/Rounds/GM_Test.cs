@@ -40,7 +40,7 @@ public class GM_Test : MonoBehaviour
         Map map = MapManager.instance.currentMap?.Map;
         if (map != null && map.spawnPoints.Length > 0)
         {
-            player.transform.position = map.spawnPoints[player.playerID % map.spawnPoints.Length].transform.position;
+            PlayerManager.Place(player, map.spawnPoints[player.playerID % map.spawnPoints.Length].transform.position);
         }
     }
 

@@ -1,6 +1,7 @@
 // Stand-in-only host facade for the ROUNDS stand-in: boot the game, hand on the cards, start a local match, choose picks, go back to the menu.
 using System.Collections.Generic;
 using System.Linq;
+using Photon.Pun;
 using TMPro;
 using UnboundLib.GameModes;
 using UnboundLib.Utils;
@@ -15,6 +16,7 @@ public static class GameHost
     public static void Boot(int seed = 0)
     {
         Engine.Reset(seed);
+        PhotonNetwork.ResetViewIDs();
         if (!registered)
         {
             registered = true;

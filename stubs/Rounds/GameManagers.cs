@@ -82,8 +82,17 @@ public class PlayerManager : MonoBehaviour
             SpawnPoint[] own = spawnPoints.Where(s => s != null && s.TEAMID == live[i].teamID).ToArray();
             SpawnPoint[] pool = own.Length > 0 ? own : spawnPoints;
             int nth = live.Take(i).Count(p => p.teamID == live[i].teamID);
-            live[i].transform.position = pool[nth % pool.Length].transform.position;
+            Place(live[i], pool[nth % pool.Length].transform.position);
         }
+    }
+
+    // A player put somewhere at once, its gun (no child of it once it has started) arriving with it.
+    internal static void Place(Player player, Vector3 position)
+    {
+        Transform gun = player.data.weaponHandler.gun.transform;
+        Vector3 offset = gun.position - player.transform.position;
+        player.transform.position = position;
+        gun.position = position + offset;
     }
 }
 

@@ -163,6 +163,8 @@ public static class GameWorld
 
         Card("Tank", CardInfo.Rarity.Common,
             Stat("HP", "+100%", true)).GetComponent<CharacterStatModifiers>().health = 2f;
+        Card("Phoenix", CardInfo.Rarity.Rare,
+            Stat("Respawns", "+1", true)).GetComponent<CharacterStatModifiers>().respawns = 1;
         Card("Quick shot", CardInfo.Rarity.Common,
             Stat("Bullet speed", "+150%", true)).GetComponent<Gun>().projectileSpeed = 2.5f;
         GameObject planning = Card("Careful planning", CardInfo.Rarity.Common,

@@ -137,6 +137,7 @@ public class HealthHandler : Damagable
         data.dead = false;
         data.health = data.maxHealth;
         data.playerVel.velocity = Vector2.zero;
+        data.weaponHandler.gun.GetComponentInChildren<GunAmmo>().ReloadAmmo(false);
         gameObject.SetActive(true);
         reviveAction?.Invoke();
     }

@@ -235,7 +235,8 @@ public class PlayerCollision : MonoBehaviour
     }
 }
 
-// Pulls the held gun towards the hand, which follows the aim.
+// Pulls the held gun towards the hand, which follows the aim. As in the game, the gun leaves the
+// player's hierarchy once it starts, so it stays in play while the player is dead, and goes with the player.
 public class Holding : MonoBehaviour
 {
     public Holdable holdable;
@@ -251,6 +252,22 @@ public class Holding : MonoBehaviour
         data = GetComponent<CharacterData>();
         rig = GetComponent<PlayerVelocity>();
         handPos = transform.Find("HandPos");
+    }
+
+    private void Start()
+    {
+        if (holdable)
+        {
+            holdable.transform.SetParent(null, true);
+        }
+    }
+
+    private void OnDestroy()
+    {
+        if (holdable)
+        {
+            Destroy(holdable.gameObject);
+        }
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

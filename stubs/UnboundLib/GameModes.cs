@@ -103,8 +103,8 @@ namespace UnboundLib.GameModes
     }
 
     // A local match: GameStart, then per point a pick phase (PickStart, each player's pick in turn,
-    // PickEnd), a new level (players at its spawn points), PointStart, BattleStart (battle on) until at
-    // most one team is alive, PointEnd (battle off), everyone revived and held still till the next point; GameEnd after PointsPerGame points.
+    // PickEnd), a new level (players at its spawn points), everyone revived, PointStart, BattleStart (battle on) until at
+    // most one team is alive (a respawning player is still in), PointEnd (battle off), everyone held still till the next point; GameEnd after PointsPerGame points.
     // It runs on a kept object, so loading levels doesn't stop it; loading "Main" (the menu) does.
     public class VersusHandler : IGameModeHandler
     {
@@ -160,6 +160,7 @@ namespace UnboundLib.GameModes
             {
                 yield return PickPhase();
                 yield return NewLevel();
+                PlayerManager.instance.RevivePlayers();
                 PlayerManager.instance.SetPlayersSimulated(true);
                 yield return GameModeManager.TriggerHook(GameModeHooks.HookPointStart);
                 GameManager.instance.battleOngoing = true;
@@ -173,7 +174,6 @@ namespace UnboundLib.GameModes
                 yield return GameModeManager.TriggerHook(GameModeHooks.HookPointEnd);
                 if (PointsPlayed < PointsPerGame)
                 {
-                    PlayerManager.instance.RevivePlayers();
                     PlayerManager.instance.SetPlayersSimulated(false);
                 }
             }
@@ -214,7 +214,7 @@ namespace UnboundLib.GameModes
 
         private static int TeamsAlive()
         {
-            return PlayerManager.instance.players.Where(p => p != null && !p.data.dead).Select(p => p.teamID).Distinct().Count();
+            return PlayerManager.instance.players.Where(p => p != null && (!p.data.dead || p.data.healthHandler.isRespawning)).Select(p => p.teamID).Distinct().Count();
         }
     }
 
