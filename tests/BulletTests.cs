@@ -100,9 +100,8 @@ namespace Tests
         public void TwoTeslaCardsArcOnSomeHitsAndNotOnOthers()
         {
             // 60%: each bullet rolls on its own view id; the shooter's bullets would meet ours
-            bool firing = game.Do("click Dummies", "screen").Contains("[x] Shooting at you");
-            if (firing) game.Do("click Shooting at you");
-            game.Do("click Cards", "click Tesla", "click Tesla", "aim 0 -1 0.3", "click Tools");
+            bool firing = game.Shooting(false);
+            game.Do("click Tesla", "click Tesla", "aim 0 -1 0.3", "click Tools");
             int arcs = 0;
             for (int i = 0; i < 8; i++)
             {
@@ -112,7 +111,7 @@ namespace Tests
                 game.Do("frames 20");
             }
             Assert.InRange(arcs, 2, 6);
-            if (firing) game.Do("click Dummies", "click Shooting at you", "click Cards");
+            game.Shooting(firing);
         }
 
         [Fact]

@@ -39,6 +39,15 @@ namespace Tests
             return PlayerManager.instance.players.First(p => p != null && p.playerID == id);
         }
 
+        // The test map's shooter dummy firing or not, back on the Cards tab; says whether it fired (the setting outlives a fresh game).
+        public bool Shooting(bool on)
+        {
+            bool was = Do("click Dummies", "screen").Contains("[x] Shooting at you");
+            if (was != on) Do("click Shooting at you");
+            Do("click Cards");
+            return was;
+        }
+
         // The test map opened with the keyboard player joined and both dummies in.
         public void OpenTestMap()
         {

@@ -77,13 +77,12 @@ namespace Tests
         public void DoublingCherryGivenDuringABattleGivesEachCopyTheHandOnce()
         {
             game.OpenTestMap();
-            bool firing = game.Do("click Dummies", "screen").Contains("[x] Shooting at you");
-            if (firing) game.Do("click Shooting at you");
-            string[] one = game.Do("click Cards", "click Doubling cherry", "frames 60", "status").Split('\n');
+            bool firing = game.Shooting(false);
+            string[] one = game.Do("click Doubling cherry", "frames 60", "status").Split('\n');
             Assert.Equal(2, one.Count(l => l.Contains("HP 50/50, alive, cards: Doubling cherry; damage x0.5,")));
             string[] two = game.Do("click Doubling cherry", "frames 60", "status").Split('\n');
             Assert.Equal(4, two.Count(l => l.Contains("HP 25/25, alive, cards: Doubling cherry, Doubling cherry; damage x0.25,")));
-            if (firing) game.Do("click Dummies", "click Shooting at you", "click Cards");
+            game.Shooting(firing);
         }
 
         [Fact]
