@@ -62,7 +62,7 @@ namespace Example
                     default: return "Unknown command '" + words[0] + "'. Commands: frames, key, click, versus, hold, release, aim, pick, mouse, menu, status, screen, type.";
                 }
             }
-            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is OverflowException)
             {
                 return "Couldn't read '" + line.Trim() + "': " + e.Message;
             }

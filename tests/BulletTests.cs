@@ -65,6 +65,18 @@ namespace Tests
         }
 
         [Fact]
+        public void BalloonGrowsAsMuchInSlowMotion()
+        {
+            game.Do("click Balloon", "aim 0 1 0", "hold 0 fire", "release 0 fire");
+            Until(() => Hp(1) < 100f);
+            float normal = 100f - Hp(1);
+            game.Do("click Tools", "click Reset everything", "click 0.25×", "hold 0 fire", "release 0 fire");
+            Until(() => Hp(1) < 100f);
+            game.Do("click 1×", "click Cards");
+            Assert.True(normal > 60f && Math.Abs(100f - Hp(1) - normal) < 1f, normal + " " + Hp(1));
+        }
+
+        [Fact]
         public void PiercerCutsWeakerBulletAndBouncesEquals()
         {
             game.Do("aim 0 -1 0");

@@ -99,8 +99,8 @@ public class BalloonGrow : MonoBehaviour
         }
         soundIntensity.intensity = elapsed / finalTime;
 
-        // grows with the relative speed, the frame time and the bullet's scale
-        var factor = 1f + (referenceSpeed * dt * dt * transform.localScale.x * multiplier);
+        // grows with the relative speed, the frame time and the bullet's scale, at the rate it has at 60 frames a second
+        var factor = 1f + (referenceSpeed * dt / 60f * transform.localScale.x * multiplier);
         projectileHit.damage *= factor;
         projectileHit.shake *= factor;
 

@@ -112,7 +112,7 @@ public class ForcePushCone : MonoBehaviour
         {
             // and winks out once the hit goes through
             var fade = (elapsed - WindUp) / FadeOut;
-            opacity = Mathf.Lerp(0.9f, 0f, fade);
+            opacity = Mathf.Lerp(MaxAlpha, 0f, fade);
         }
 
         fill.material.color = new Color(Tint.r, Tint.g, Tint.b, opacity * MaxAlpha);

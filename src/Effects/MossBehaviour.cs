@@ -27,6 +27,7 @@ public class MossBehaviour : ToggledStatBehaviour
         public float size;
         public float speed;
         public float born;
+        public float alpha;
         public SpriteRenderer sr;
     }
 
@@ -88,7 +89,8 @@ public class MossBehaviour : ToggledStatBehaviour
             var twinkle = solid ? 0.85f + 0.15f * Mathf.Sin(Time.time * 5f + s.angle) : 1f;
             s.sr.transform.position = center + new Vector3(Mathf.Cos(s.angle) * s.radius, Mathf.Sin(s.angle) * s.radius * 0.8f + 0.1f);
             s.sr.transform.localScale = Vector3.one * s.size * fadeIn * twinkle;
-            s.sr.color = new Color(0.35f, 0.95f, 0.3f, (solid ? 0.9f : 0.7f) * fadeIn);
+            s.alpha = (solid ? 0.9f : 0.7f) * fadeIn;
+            s.sr.color = new Color(0.35f, 0.95f, 0.3f, s.alpha);
         }
         for (var i = leaving.Count - 1; i >= 0; i--)
         {
@@ -105,7 +107,7 @@ public class MossBehaviour : ToggledStatBehaviour
             }
             s.sr.transform.position += new Vector3(Mathf.Cos(s.angle), Mathf.Sin(s.angle)) * Time.deltaTime * 3f;
             var c = s.sr.color;
-            c.a *= 1f - p;
+            c.a = s.alpha * (1f - p);
             s.sr.color = c;
         }
     }

@@ -31,12 +31,12 @@ namespace CustomCards.Patches
                 Testing.DamageLog.Step($"Slippery −{given * 100f:0}%", before, amount);
             }
 
-            // Plating: flat damage reduction per stacked copy (floor 1 damage)
+            // Plating: flat damage reduction per stacked copy (floor 1 damage, never above the hit)
             var plating = CardUtils.CountCard(player, "Plating");
             if (plating > 0)
             {
                 var before = amount;
-                amount = Mathf.Max(1f, amount - 8f * plating);
+                amount = Mathf.Min(amount, Mathf.Max(1f, amount - 8f * plating));
                 Testing.DamageLog.Step($"Plating −{8f * plating:0}", before, amount);
             }
 
