@@ -10,22 +10,21 @@ internal static class Bloodthirsty
 	public static void OnPlayerDied(Player victim)
 	{
 		Player killer = victim.data.lastSourceOfDamage;
-		if (!((Object)killer == (Object)null) && !((Object)killer == (Object)victim) && killer.teamID != victim.teamID)
+		if (killer != null && killer != victim && killer.teamID != victim.teamID)
 		{
 			int count = CardUtils.CountCard(killer, "Bloodthirsty");
 			if (count > 0)
 			{
-				forcedUntil[killer.playerID] = Time.time + 1f * (float)count;
+				forcedUntil[killer.playerID] = Time.time + 1f * count;
 				CardUtils.Ensure<BloodthirstyAura>(killer);
-				CustomCardsPlugin.Log.LogInfo((object)$"Bloodthirsty: player {killer.playerID + 1} is angered.");
+				CustomCardsPlugin.Log.LogInfo($"Bloodthirsty: player {killer.playerID + 1} is angered.");
 			}
 		}
 	}
 
 	public static bool IsForced(Player p)
 	{
-		float until;
-		return (Object)p != (Object)null && forcedUntil.TryGetValue(p.playerID, out until) && Time.time < until;
+		return p != null && forcedUntil.TryGetValue(p.playerID, out float until) && Time.time < until;
 	}
 
 	public static void Reset()
@@ -41,7 +40,7 @@ internal class BloodthirstyAura : MonoBehaviour
 
 	private void Awake()
 	{
-		player = ((Component)this).GetComponent<Player>();
+		player = GetComponent<Player>();
 	}
 
 	private void Update()
@@ -49,7 +48,7 @@ internal class BloodthirstyAura : MonoBehaviour
 		if (Bloodthirsty.IsForced(player) && CardUtils.Alive(player) && !WoundedBehaviour.Hidden(player) && !(Time.time < next))
 		{
 			next = Time.time + 0.03f;
-			Vector3 pos = ((Component)player).transform.position + (Vector3)(Random.insideUnitCircle * 0.8f);
+			Vector3 pos = player.transform.position + (Vector3)(Random.insideUnitCircle * 0.8f);
 			Vector2 velocity = new Vector2(Random.Range(-0.6f, 0.6f), Random.Range(1.2f, 2.6f));
 			Color color = Color.Lerp(new Color(0.7f, 0f, 0f, 0.9f), new Color(1f, 0.15f, 0.1f, 0.9f), Random.value);
 			VisualUtils.Puff(pos, velocity, color, Random.Range(0.35f, 0.7f), Random.Range(0.4f, 0.7f));

@@ -23,11 +23,11 @@ internal static class Roulette
 
 	public const int StatCount = 4;
 
-	private static readonly string[] StatNames = new string[9] { "Damage", "Attack speed", "Reload speed", "Ammo", "HP", "Movement speed", "Bullet speed", "Block cooldown", "Jump height" };
+	private static readonly string[] StatNames = new string[] { "Damage", "Attack speed", "Reload speed", "Ammo", "HP", "Movement speed", "Bullet speed", "Block cooldown", "Jump height" };
 
 	public static Roll RollFrom(System.Random rng)
 	{
-		List<int> remaining = Enumerable.ToList(Enumerable.Range(0, StatNames.Length));
+		List<int> remaining = Enumerable.Range(0, StatNames.Length).ToList();
 		Roll result = new Roll
 		{
 			stats = new int[4],
@@ -83,14 +83,14 @@ internal static class Roulette
 	public static void SpinAndSend(Player player)
 	{
 		Roll roll = RollFrom(new System.Random());
-		NetworkingManager.RPC(typeof(Roulette), "RPCA_ApplyRoulette", new object[3] { player.playerID, roll.stats, roll.ups });
+		NetworkingManager.RPC(typeof(Roulette), "RPCA_ApplyRoulette", new object[] { player.playerID, roll.stats, roll.ups });
 	}
 
 	[UnboundRPC]
 	public static void RPCA_ApplyRoulette(int playerID, int[] stats, bool[] ups)
 	{
-		Player player = PlayerManager.instance.players.FirstOrDefault((Player x) => x.playerID == playerID);
-		if ((UnityEngine.Object)player != (UnityEngine.Object)null)
+		Player player = PlayerManager.instance.players.FirstOrDefault(x => x.playerID == playerID);
+		if (player != null)
 		{
 			Apply(player, new Roll
 			{
@@ -107,7 +107,7 @@ internal static class Roulette
 			CardUtils.Ensure<RouletteHistory>(p).rolls.Add(roll);
 		}
 		Gun gun = p.data.weaponHandler.gun;
-		GunAmmo gunAmmo = ((Component)gun).GetComponentInChildren<GunAmmo>();
+		GunAmmo gunAmmo = gun.GetComponentInChildren<GunAmmo>();
 		List<string> list = new List<string>();
 		for (int i = 0; i < roll.stats.Length; i++)
 		{
@@ -126,7 +126,7 @@ internal static class Roulette
 				gunAmmo.reloadTimeMultiplier *= inverseMultiplier;
 				break;
 			case 3:
-				gunAmmo.maxAmmo = Mathf.Max(1, gunAmmo.maxAmmo + (up ? 2 : (-1)));
+				gunAmmo.maxAmmo = Mathf.Max(1, gunAmmo.maxAmmo + (up ? 2 : -1));
 				break;
 			case 4:
 				p.data.maxHealth *= multiplier;
@@ -149,7 +149,7 @@ internal static class Roulette
 		}
 		if (showText)
 		{
-			((MonoBehaviour)CustomCardsPlugin.Instance).StartCoroutine(ShowResult(string.Join("   ", list)));
+			CustomCardsPlugin.Instance.StartCoroutine(ShowResult(string.Join("   ", list)));
 		}
 	}
 
@@ -178,7 +178,7 @@ public class RouletteRoll : MonoBehaviour
 		if (!rolled)
 		{
 			PhotonView view = GetComponent<PhotonView>();
-			if ((UnityEngine.Object)view != (UnityEngine.Object)null && view.ViewID > 0)
+			if (view != null && view.ViewID > 0)
 			{
 				roll = Roulette.RollFrom(new System.Random(view.ViewID * 486187739 + 12345));
 				rolled = true;
@@ -195,12 +195,12 @@ public class RouletteRoll : MonoBehaviour
 			return;
 		}
 		CardInfoDisplayer displayer = GetComponentInChildren<CardInfoDisplayer>(includeInactive: true);
-		if ((UnityEngine.Object)displayer == (UnityEngine.Object)null || (UnityEngine.Object)displayer.grid == (UnityEngine.Object)null)
+		if (displayer == null || displayer.grid == null)
 		{
 			return;
 		}
 		int index = 0;
-		foreach (Transform item in (Transform)displayer.grid.transform)
+		foreach (Transform item in displayer.grid.transform)
 		{
 			if (index >= result.stats.Length)
 			{
@@ -210,13 +210,13 @@ public class RouletteRoll : MonoBehaviour
 			{
 				continue;
 			}
-			TextMeshProUGUI nameText = ((Component)item.GetChild(0)).GetComponent<TextMeshProUGUI>();
-			TextMeshProUGUI amountText = ((Component)item.GetChild(1)).GetComponent<TextMeshProUGUI>();
-			if (!((UnityEngine.Object)nameText == (UnityEngine.Object)null) && !((UnityEngine.Object)amountText == (UnityEngine.Object)null) && ((TMP_Text)nameText).text == Placeholder)
+			TextMeshProUGUI nameText = item.GetChild(0).GetComponent<TextMeshProUGUI>();
+			TextMeshProUGUI amountText = item.GetChild(1).GetComponent<TextMeshProUGUI>();
+			if (nameText != null && amountText != null && nameText.text == Placeholder)
 			{
-				((TMP_Text)nameText).text = Roulette.StatName(result.stats[index]);
-				((TMP_Text)amountText).text = Roulette.AmountText(result.stats[index], result.ups[index]);
-				((Graphic)amountText).color = (result.ups[index] ? displayer.positiveColor : displayer.negativeColor);
+				nameText.text = Roulette.StatName(result.stats[index]);
+				amountText.text = Roulette.AmountText(result.stats[index], result.ups[index]);
+				amountText.color = result.ups[index] ? displayer.positiveColor : displayer.negativeColor;
 				index++;
 			}
 		}

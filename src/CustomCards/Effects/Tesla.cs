@@ -19,41 +19,39 @@ internal static class Tesla
 		{
 			return;
 		}
-		TeslaHitCounter teslaHitCounter = ((Component)bullet).GetComponent<TeslaHitCounter>();
-		if ((Object)teslaHitCounter == (Object)null)
+		TeslaHitCounter teslaHitCounter = bullet.GetComponent<TeslaHitCounter>();
+		if (teslaHitCounter == null)
 		{
-			teslaHitCounter = ((Component)bullet).gameObject.AddComponent<TeslaHitCounter>();
+			teslaHitCounter = bullet.gameObject.AddComponent<TeslaHitCounter>();
 		}
 		int seed = (bullet.view ? bullet.view.ViewID : 0) * 7919 + teslaHitCounter.hits++;
-		if (new System.Random(seed).NextDouble() >= (double)Mathf.Min(1f, 0.3f * (float)count))
+		if (new System.Random(seed).NextDouble() >= Mathf.Min(1f, 0.3f * count))
 		{
 			return;
 		}
-		Transform hitRoot = ((viewID != -1 && (bool)(Object)PhotonNetwork.GetPhotonView(viewID)) ? ((Component)PhotonNetwork.GetPhotonView(viewID)).transform.root : null);
+		Transform hitRoot = viewID != -1 && PhotonNetwork.GetPhotonView(viewID) ? PhotonNetwork.GetPhotonView(viewID).transform.root : null;
 		Dictionary<Transform, Collider2D> targets = new Dictionary<Transform, Collider2D>();
-		Collider2D[] colliders = Physics2D.OverlapCircleAll(point, 7f);
-		for (int i = 0; i < colliders.Length; i++)
+		foreach (Collider2D collider in Physics2D.OverlapCircleAll(point, 7f))
 		{
-			Collider2D collider = colliders[i];
-			Transform root = ((Component)collider).transform.root;
-			if ((Object)root == (Object)hitRoot || (Object)root == (Object)((Component)ownPlayer).transform.root || targets.ContainsKey(root))
+			Transform root = collider.transform.root;
+			if (root == hitRoot || root == ownPlayer.transform.root || targets.ContainsKey(root))
 			{
 				continue;
 			}
-			Player player = ((Component)root).GetComponent<Player>();
-			if ((Object)player != (Object)null)
+			Player player = root.GetComponent<Player>();
+			if (player != null)
 			{
 				if (player.teamID != ownPlayer.teamID && CardUtils.Alive(player))
 				{
 					targets[root] = collider;
 				}
 			}
-			else if ((Object)((Component)collider).GetComponentInParent<Damagable>() != (Object)null || (Object)((Component)collider).GetComponentInParent<NetworkPhysicsObject>() != (Object)null)
+			else if (collider.GetComponentInParent<Damagable>() != null || collider.GetComponentInParent<NetworkPhysicsObject>() != null)
 			{
 				targets[root] = collider;
 			}
 		}
-		foreach (KeyValuePair<Transform, Collider2D> item in targets.OrderBy((KeyValuePair<Transform, Collider2D> kv) => Vector2.Distance(point, kv.Value.bounds.ClosestPoint(point))).Take(2))
+		foreach (KeyValuePair<Transform, Collider2D> item in targets.OrderBy(kv => Vector2.Distance(point, kv.Value.bounds.ClosestPoint(point))).Take(2))
 		{
 			Collider2D target = item.Value;
 			Vector2 hitPoint = target.bounds.ClosestPoint(point);
@@ -63,8 +61,8 @@ internal static class Tesla
 			}
 			Vector2 direction = (hitPoint - point).normalized;
 			Lightning.Spawn(point, hitPoint);
-			Damagable damagable = ((Component)target).GetComponentInParent<Damagable>();
-			if ((Object)damagable != (Object)null && HasControl(bullet))
+			Damagable damagable = target.GetComponentInParent<Damagable>();
+			if (damagable != null && HasControl(bullet))
 			{
 				DamageLog.SourceOverride = "Tesla arc";
 				try
@@ -76,10 +74,10 @@ internal static class Tesla
 					DamageLog.SourceOverride = null;
 				}
 			}
-			NetworkPhysicsObject physicsObject = ((Component)target).GetComponentInParent<NetworkPhysicsObject>();
-			if ((Object)physicsObject != (Object)null)
+			NetworkPhysicsObject physicsObject = target.GetComponentInParent<NetworkPhysicsObject>();
+			if (physicsObject != null)
 			{
-				physicsObject.BulletPush(direction * (bullet.force * 0.5f + bullet.damage * 100f) * 0.5f, ((Component)physicsObject).transform.InverseTransformPoint(hitPoint), ownPlayer.data);
+				physicsObject.BulletPush(direction * (bullet.force * 0.5f + bullet.damage * 100f) * 0.5f, physicsObject.transform.InverseTransformPoint(hitPoint), ownPlayer.data);
 			}
 		}
 	}
@@ -118,8 +116,8 @@ internal class Lightning : MonoBehaviour
 		Vector2 normal = Vector2.Perpendicular(direction);
 		for (int i = 0; i <= 8; i++)
 		{
-			float t = (float)i / 8f;
-			float offset = ((i == 0 || i == 8) ? 0f : Random.Range(-0.35f, 0.35f));
+			float t = i / 8f;
+			float offset = i == 0 || i == 8 ? 0f : Random.Range(-0.35f, 0.35f);
 			line.SetPosition(i, Vector2.Lerp(from, to, t) + normal * offset);
 		}
 	}
@@ -129,12 +127,12 @@ internal class Lightning : MonoBehaviour
 		float progress = (Time.time - born) / 0.25f;
 		if (progress >= 1f)
 		{
-			Object.Destroy((Object)(object)((Component)this).gameObject);
+			Destroy(gameObject);
 			return;
 		}
 		Rebuild();
 		Color color = line.startColor;
 		color.a = 1f - progress;
-		line.startColor = (line.endColor = color);
+		line.startColor = line.endColor = color;
 	}
 }

@@ -14,14 +14,14 @@ internal static class TreasureMap
 {
 	public static void RegisterHooks()
 	{
-		GameModeManager.AddHook("BattleStart", (System.Func<IGameModeHandler, IEnumerator>)((IGameModeHandler _) => PlaceMarkers()));
-		GameModeManager.AddHook("PointEnd", (System.Func<IGameModeHandler, IEnumerator>)((IGameModeHandler _) => ClearMarkers()));
-		GameModeManager.AddHook("GameEnd", (System.Func<IGameModeHandler, IEnumerator>)((IGameModeHandler _) => ClearMarkers()));
+		GameModeManager.AddHook(GameModeHooks.HookBattleStart, _ => PlaceMarkers());
+		GameModeManager.AddHook(GameModeHooks.HookPointEnd, _ => ClearMarkers());
+		GameModeManager.AddHook(GameModeHooks.HookGameEnd, _ => ClearMarkers());
 	}
 
 	public static void PlaceNow()
 	{
-		((MonoBehaviour)CustomCardsPlugin.Instance).StartCoroutine(PlaceMarkers());
+		CustomCardsPlugin.Instance.StartCoroutine(PlaceMarkers());
 	}
 
 	private static IEnumerator PlaceMarkers()
@@ -35,15 +35,15 @@ internal static class TreasureMap
 				continue;
 			}
 			Rect view = VisibleArea(2.5f);
-			SpawnPoint[] inView = spawns.Where((SpawnPoint s) => view.Contains(((Component)s).transform.position)).ToArray();
+			SpawnPoint[] inView = spawns.Where(s => view.Contains(s.transform.position)).ToArray();
 			if (inView.Length == 0)
 			{
 				inView = spawns;
 			}
 			SpawnPoint[] far = (from s in inView
-				orderby Vector2.Distance(((Component)s).transform.position, ((Component)p).transform.position) descending
+				orderby Vector2.Distance(s.transform.position, p.transform.position) descending
 				select s).Take(Mathf.Max(1, inView.Length / 2)).ToArray();
-			Vector3 pos = ((Component)far[Random.Range(0, far.Length)]).transform.position;
+			Vector3 pos = far[Random.Range(0, far.Length)].transform.position;
 			pos.x = Mathf.Clamp(pos.x, view.xMin, view.xMax);
 			pos.y = Mathf.Clamp(pos.y, view.yMin, view.yMax);
 			TreasureMarker.Create(p, pos);
@@ -53,10 +53,10 @@ internal static class TreasureMap
 
 	private static Rect VisibleArea(float margin)
 	{
-		Camera cam = (((Object)(object)MainCam.instance != (Object)null) ? MainCam.instance.cam : null);
-		float halfHeight = (((Object)(object)MapManager.instance != (Object)null && (object)MapManager.instance.currentMap != null) ? MapManager.instance.currentMap.Map.size : 20f);
-		float halfWidth = halfHeight * (((Object)cam != (Object)null) ? cam.aspect : 1.7777778f);
-		Vector2 center = (((Object)cam != (Object)null) ? (Vector2)((Component)cam).transform.position : Vector2.zero);
+		Camera cam = MainCam.instance != null ? MainCam.instance.cam : null;
+		float halfHeight = MapManager.instance != null && MapManager.instance.currentMap != null ? MapManager.instance.currentMap.Map.size : 20f;
+		float halfWidth = halfHeight * (cam != null ? cam.aspect : 1.7777778f);
+		Vector2 center = cam != null ? (Vector2)cam.transform.position : Vector2.zero;
 		halfHeight = Mathf.Max(1f, halfHeight - margin);
 		halfWidth = Mathf.Max(1f, halfWidth - margin);
 		return new Rect(center.x - halfWidth, center.y - halfHeight, halfWidth * 2f, halfHeight * 2f);
@@ -70,29 +70,27 @@ internal static class TreasureMap
 
 	private static void ClearMarkersNow()
 	{
-		TreasureMarker[] markers = Object.FindObjectsOfType<TreasureMarker>();
-		foreach (TreasureMarker marker in markers)
+		foreach (TreasureMarker marker in Object.FindObjectsOfType<TreasureMarker>())
 		{
-			Object.Destroy((Object)(object)((Component)marker).gameObject);
+			Object.Destroy(marker.gameObject);
 		}
-		TreasureChest[] chests = Object.FindObjectsOfType<TreasureChest>();
-		foreach (TreasureChest chest in chests)
+		foreach (TreasureChest chest in Object.FindObjectsOfType<TreasureChest>())
 		{
-			Object.Destroy((Object)(object)((Component)chest).gameObject);
+			Object.Destroy(chest.gameObject);
 		}
 	}
 
 	[UnboundRPC]
 	public static void RPCA_TreasureFound(int playerID)
 	{
-		Player player = PlayerManager.instance.players.FirstOrDefault((Player x) => x.playerID == playerID);
-		if ((Object)player == (Object)null)
+		Player player = PlayerManager.instance.players.FirstOrDefault(x => x.playerID == playerID);
+		if (player == null)
 		{
 			return;
 		}
 		int count = Mathf.Max(1, CardUtils.CountCard(player, "Treasure map"));
-		float duration = 8f + 4f * (float)(count - 1);
-		ReversibleEffect effect = ((Component)player).gameObject.AddComponent<ReversibleEffect>();
+		float duration = 8f + 4f * (count - 1);
+		ReversibleEffect effect = player.gameObject.AddComponent<ReversibleEffect>();
 		effect.gunStatModifier.damage_mult = 1.3f;
 		effect.gunStatModifier.attackSpeed_mult = 0.77f;
 		effect.gunAmmoStatModifier.reloadTimeMultiplier_mult = 0.77f;
@@ -100,16 +98,16 @@ internal static class TreasureMap
 		effect.characterStatModifiersModifier.jump_mult = 1.15f;
 		effect.blockModifier.cdMultiplier_mult = 0.77f;
 		effect.healthHandlerModifier.regen_add = 10f;
-		((MonoBehaviour)CustomCardsPlugin.Instance).StartCoroutine(RemoveAfter(effect, duration));
+		CustomCardsPlugin.Instance.StartCoroutine(RemoveAfter(effect, duration));
 		TreasureChest.Show(player, duration);
 	}
 
 	private static IEnumerator RemoveAfter(ReversibleEffect effect, float seconds)
 	{
-		yield return (object)new WaitForSeconds(seconds);
-		if ((Object)effect != (Object)null)
+		yield return new WaitForSeconds(seconds);
+		if (effect != null)
 		{
-			Object.Destroy((Object)(object)effect);
+			Object.Destroy(effect);
 		}
 	}
 }
@@ -136,27 +134,27 @@ internal class TreasureMarker : MonoBehaviour
 
 	private void Update()
 	{
-		if ((Object)owner == (Object)null)
+		if (owner == null)
 		{
-			Object.Destroy((Object)(object)((Component)this).gameObject);
+			Destroy(gameObject);
 			return;
 		}
 		float size = 0.6f + 0.1f * Mathf.Sin(Time.time * 6f);
-		Vector3 position = ((Component)this).transform.position;
-		lineA.SetPositions(new Vector3[2]
+		Vector3 position = transform.position;
+		lineA.SetPositions(new Vector3[]
 		{
-			position + new Vector3(0f - size, 0f - size),
+			position + new Vector3(-size, -size),
 			position + new Vector3(size, size)
 		});
-		lineB.SetPositions(new Vector3[2]
+		lineB.SetPositions(new Vector3[]
 		{
-			position + new Vector3(0f - size, size),
-			position + new Vector3(size, 0f - size)
+			position + new Vector3(-size, size),
+			position + new Vector3(size, -size)
 		});
-		if (CardUtils.Alive(owner) && Vector2.Distance((Vector2)((Component)owner).transform.position, (Vector2)position) <= 1.5f)
+		if (CardUtils.Alive(owner) && Vector2.Distance(owner.transform.position, position) <= 1.5f)
 		{
-			NetworkingManager.RPC(typeof(TreasureMap), "RPCA_TreasureFound", new object[1] { owner.playerID });
-			Object.Destroy((Object)(object)((Component)this).gameObject);
+			NetworkingManager.RPC(typeof(TreasureMap), "RPCA_TreasureFound", new object[] { owner.playerID });
+			Destroy(gameObject);
 		}
 	}
 }
@@ -172,8 +170,8 @@ internal class TreasureChest : MonoBehaviour
 
 	public static void Show(Player owner, float duration)
 	{
-		TreasureChest existing = Object.FindObjectsOfType<TreasureChest>().FirstOrDefault((TreasureChest c) => (Object)(object)c.owner == (Object)(object)owner);
-		if ((Object)existing != (Object)null)
+		TreasureChest existing = Object.FindObjectsOfType<TreasureChest>().FirstOrDefault(c => c.owner == owner);
+		if (existing != null)
 		{
 			existing.until = Mathf.Max(existing.until, Time.time + duration);
 			return;
@@ -192,7 +190,7 @@ internal class TreasureChest : MonoBehaviour
 		VisualUtils.NewSquare(transform, new Vector2(0.42f, -0.15f), new Vector2(0.1f, 0.6f), gold, 62);
 		GameObject lidObject = new GameObject("Lid");
 		lidObject.transform.SetParent(transform, false);
-		lidObject.transform.localPosition = (Vector3)new Vector2(0f, 0.25f);
+		lidObject.transform.localPosition = new Vector2(0f, 0.25f);
 		chest.lid = lidObject.transform;
 		VisualUtils.NewSquare(chest.lid, Vector2.zero, new Vector2(1.2f, 0.3f), darkWood, 61);
 		VisualUtils.NewSquare(chest.lid, Vector2.zero, new Vector2(1.2f, 0.07f), gold, 62);
@@ -201,24 +199,23 @@ internal class TreasureChest : MonoBehaviour
 
 	private void Update()
 	{
-		if ((Object)owner == (Object)null || Time.time >= until || owner.data.dead)
+		if (owner == null || Time.time >= until || owner.data.dead)
 		{
-			Object.Destroy((Object)(object)((Component)this).gameObject);
+			Destroy(gameObject);
 			return;
 		}
 		float bob = Mathf.Sin(Time.time * 4f) * 0.08f;
-		((Component)this).transform.position = ((Component)owner).transform.position + Vector3.up * (1.9f * Mathf.Max(1f, ((Component)owner).transform.localScale.y) + bob);
+		transform.position = owner.transform.position + Vector3.up * (1.9f * Mathf.Max(1f, owner.transform.localScale.y) + bob);
 		lid.localRotation = Quaternion.Euler(0f, 0f, 8f + Mathf.Sin(Time.time * 6f) * 6f);
 		bool visible = (until - Time.time > 1f || Mathf.Repeat(Time.time * 6f, 1f) < 0.6f) && !WoundedBehaviour.Hidden(owner);
-		SpriteRenderer[] sprites = ((Component)this).GetComponentsInChildren<SpriteRenderer>(true);
-		foreach (SpriteRenderer sprite in sprites)
+		foreach (SpriteRenderer sprite in GetComponentsInChildren<SpriteRenderer>(true))
 		{
-			((Renderer)sprite).enabled = visible;
+			sprite.enabled = visible;
 		}
 		if (visible && Time.time >= sparkleAt)
 		{
 			sparkleAt = Time.time + 0.15f;
-			VisualUtils.Puff(((Component)this).transform.position + new Vector3(Random.Range(-0.5f, 0.5f), 0.4f), new Vector2(0f, 0.8f), new Color(1f, 0.9f, 0.3f, 0.9f), 0.25f, 0.5f);
+			VisualUtils.Puff(transform.position + new Vector3(Random.Range(-0.5f, 0.5f), 0.4f), new Vector2(0f, 0.8f), new Color(1f, 0.9f, 0.3f, 0.9f), 0.25f, 0.5f);
 		}
 	}
 }
