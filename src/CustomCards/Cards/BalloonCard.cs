@@ -119,7 +119,7 @@ namespace CustomCards.Cards
         }
         public override string GetModName()
         {
-            return "HC";
+            return CustomCardsPlugin.ModInitials;
         }
     }
 }

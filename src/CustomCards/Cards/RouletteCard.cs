@@ -65,7 +65,7 @@ namespace CustomCards.Cards
         }
         protected override CardInfoStat[] GetStats()
         {
-            return Enumerable.Range(0, 4).Select(_ => Stat("???", "?")).ToArray();
+            return Enumerable.Range(0, Roulette.StatCount).Select(_ => Stat(RouletteRoll.Placeholder, "?")).ToArray();
         }
         protected override CardThemeColor.CardThemeColorType GetTheme()
         {

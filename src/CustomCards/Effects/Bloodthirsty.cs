@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CustomCards.Cards;
 using UnityEngine;
 
 namespace CustomCards.Effects;
@@ -15,7 +16,7 @@ internal static class Bloodthirsty
 			int count = CardUtils.CountCard(killer, "Bloodthirsty");
 			if (count > 0)
 			{
-				forcedUntil[killer.playerID] = Time.time + 1f * count;
+				forcedUntil[killer.playerID] = Time.time + BloodthirstyCard.DurationPerStack * count;
 				CardUtils.Ensure<BloodthirstyAura>(killer);
 				CustomCardsPlugin.Log.LogInfo($"Bloodthirsty: player {killer.playerID + 1} is angered.");
 			}

@@ -1,3 +1,4 @@
+using CustomCards.Cards;
 using ModdingUtils.MonoBehaviours;
 using UnityEngine;
 
@@ -22,6 +23,6 @@ public class ChickenBehaviour : ToggledStatBehaviour
 
     protected override void Configure(ReversibleEffect effect, int stacks)
     {
-        effect.characterStatModifiersModifier.movementSpeed_mult = 1f + (0.6f * stacks);
+        effect.characterStatModifiersModifier.movementSpeed_mult = 1f + (ChickenCard.SpeedBonusPerStack * stacks);
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections;
+using CustomCards.Cards;
 using CustomCards.Testing;
 using HarmonyLib;
 using UnityEngine;
@@ -22,7 +23,7 @@ namespace CustomCards.Effects
         /// </summary>
         public static void OnPlayerDied(Player victim)
         {
-            if (CustomCards.Cards.DetonaterCard.ExplosionPrefab == null) return;
+            if (DetonaterCard.ExplosionPrefab == null) return;
             foreach (Player p in PlayerManager.instance.players)
             {
                 if (p == victim || p.teamID == victim.teamID) continue;
@@ -35,13 +36,13 @@ namespace CustomCards.Effects
         /// <summary>The prefab's own explosion radius, or 2 when it has none.</summary>
         private static float BaseRange()
         {
-            Explosion e = CustomCards.Cards.DetonaterCard.ExplosionPrefab.GetComponentInChildren<Explosion>(true);
+            Explosion e = DetonaterCard.ExplosionPrefab.GetComponentInChildren<Explosion>(true);
             return e != null ? e.range : 2f;
         }
 
         private static IEnumerator Fuse(Player owner, Vector3 pos, int stacks)
         {
-            float scale = 1.875f + 0.5625f * (stacks - 1);
+            float scale = DetonaterCard.BaseScale + DetonaterCard.ScalePerExtraStack * (stacks - 1);
             float radius = BaseRange() * scale;
 
             GameObject marker = new GameObject("CustomCards_DetonaterFuse");
@@ -69,13 +70,13 @@ namespace CustomCards.Effects
             Object.Destroy(marker);
 
             if (owner == null) yield break;
-            GameObject gm = Object.Instantiate(CustomCards.Cards.DetonaterCard.ExplosionPrefab, pos,
+            GameObject gm = Object.Instantiate(DetonaterCard.ExplosionPrefab, pos,
                 Quaternion.identity);
             gm.transform.localScale *= scale;
             SetTeamColor.TeamColorThis(gm, PlayerSkinBank.GetPlayerSkinColors(owner.playerID));
 
             // 80 at one stack, +30 per extra stack, times the owner's gun damage.
-            float dmg = (80f + 30f * (stacks - 1)) * owner.data.weaponHandler.gun.damage;
+            float dmg = (DetonaterCard.BaseDamage + DetonaterCard.DamagePerExtraStack * (stacks - 1)) * owner.data.weaponHandler.gun.damage;
 
             Explosion[] explosions = gm.GetComponentsInChildren<Explosion>(true);
 

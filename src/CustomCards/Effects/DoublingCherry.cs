@@ -223,7 +223,7 @@ namespace CustomCards.Effects
             // Three per row - above you, then left and right - each row higher up.
             int ring = index / 3 + 1;
             int side = new[] { 0, -1, 1 }[index % 3];
-            Vector3 spawnPoint = player.transform.position + new Vector3(side * 1.3f, 1.6f * ring, 0f);
+            Vector3 spawnPoint = player.transform.position + new Vector3(side * 1.3f, CustomCards.Cards.DoublingCherryCard.SpawnHeight * ring, 0f);
 
             var obj = PhotonNetwork.Instantiate(PlayerAssigner.instance.playerPrefab.name,
                 spawnPoint, Quaternion.identity, 0);

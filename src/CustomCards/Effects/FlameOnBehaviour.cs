@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using CustomCards.Cards;
 using CustomCards.Testing;
 using UnityEngine;
 
@@ -37,7 +38,7 @@ public class FlameOnBehaviour : CardBehaviour
     // sets this player burning for 2.5 seconds
     public void Ignite()
     {
-        burningUntil = Time.time + 2.5f;
+        burningUntil = Time.time + FlameOnCard.BurnDuration;
     }
 
     protected override void Update()

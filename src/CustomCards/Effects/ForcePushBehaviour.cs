@@ -112,7 +112,7 @@ public class ForcePushBehaviour : CardBehaviour
             // straight away from the cone's center, plus a little bit of up
             var away = (Vector2)enemy.transform.position - center;
             var force = ((away.sqrMagnitude < 0.01f ? dir : away.normalized) + Vector2.up * 0.3f).normalized;
-            enemy.data.healthHandler.TakeForce(force * (40000f * stacks), ForceMode2D.Impulse, false, false);
+            enemy.data.healthHandler.TakeForce(force * (ForcePushCard.ForcePerStack * stacks), ForceMode2D.Impulse, false, false);
         }
 
         // everything else with a simulated dynamic body in the cone, pushed by whoever owns it,
@@ -148,7 +148,7 @@ public class ForcePushBehaviour : CardBehaviour
             {
                 var fromCor = body.worldCenterOfMass - center;
                 var fromCorForce = ((fromCor.sqrMagnitude < 0.01f ? dir : fromCor.normalized) + Vector2.up * 0.3f).normalized;
-                body.AddForce(fromCorForce * body.mass * (30f * stacks), ForceMode2D.Impulse);
+                body.AddForce(fromCorForce * body.mass * (ForcePushCard.ObjectSpeedPerStack * stacks), ForceMode2D.Impulse);
             }
         }
     }

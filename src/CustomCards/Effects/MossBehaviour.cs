@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CustomCards.Cards;
 using ModdingUtils.MonoBehaviours;
 using UnityEngine;
 
@@ -133,6 +134,6 @@ public class MossBehaviour : ToggledStatBehaviour
 
     protected override void Configure(ReversibleEffect effect, int stacks)
     {
-        effect.healthHandlerModifier.regen_add = 15f * stacks;
+        effect.healthHandlerModifier.regen_add = MossCard.RegenPerStack * stacks;
     }
 }

@@ -30,10 +30,10 @@ internal static class Roulette
 		List<int> remaining = Enumerable.Range(0, StatNames.Length).ToList();
 		Roll result = new Roll
 		{
-			stats = new int[4],
-			ups = new bool[4]
+			stats = new int[StatCount],
+			ups = new bool[StatCount]
 		};
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < StatCount; i++)
 		{
 			int index = rng.Next(remaining.Count);
 			result.stats[i] = remaining[index];

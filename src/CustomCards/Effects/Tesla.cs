@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using CustomCards.Cards;
 using CustomCards.Testing;
 using HarmonyLib;
 using Photon.Pun;
@@ -25,13 +26,13 @@ internal static class Tesla
 			teslaHitCounter = bullet.gameObject.AddComponent<TeslaHitCounter>();
 		}
 		int seed = (bullet.view ? bullet.view.ViewID : 0) * 7919 + teslaHitCounter.hits++;
-		if (new System.Random(seed).NextDouble() >= Mathf.Min(1f, 0.3f * count))
+		if (new System.Random(seed).NextDouble() >= Mathf.Min(1f, TeslaCard.ChancePerStack * count))
 		{
 			return;
 		}
 		Transform hitRoot = viewID != -1 && PhotonNetwork.GetPhotonView(viewID) ? PhotonNetwork.GetPhotonView(viewID).transform.root : null;
 		Dictionary<Transform, Collider2D> targets = new Dictionary<Transform, Collider2D>();
-		foreach (Collider2D collider in Physics2D.OverlapCircleAll(point, 7f))
+		foreach (Collider2D collider in Physics2D.OverlapCircleAll(point, TeslaCard.Range))
 		{
 			Transform root = collider.transform.root;
 			if (root == hitRoot || root == ownPlayer.transform.root || targets.ContainsKey(root))
@@ -51,7 +52,7 @@ internal static class Tesla
 				targets[root] = collider;
 			}
 		}
-		foreach (KeyValuePair<Transform, Collider2D> item in targets.OrderBy(kv => Vector2.Distance(point, kv.Value.bounds.ClosestPoint(point))).Take(2))
+		foreach (KeyValuePair<Transform, Collider2D> item in targets.OrderBy(kv => Vector2.Distance(point, kv.Value.bounds.ClosestPoint(point))).Take(TeslaCard.MaxTargets))
 		{
 			Collider2D target = item.Value;
 			Vector2 hitPoint = target.bounds.ClosestPoint(point);
@@ -67,7 +68,7 @@ internal static class Tesla
 				DamageLog.SourceOverride = "Tesla arc";
 				try
 				{
-					damagable.CallTakeDamage(direction * bullet.damage * 0.5f, hitPoint, bullet.ownWeapon, ownPlayer, true);
+					damagable.CallTakeDamage(direction * bullet.damage * TeslaCard.DamageShare, hitPoint, bullet.ownWeapon, ownPlayer, true);
 				}
 				finally
 				{
@@ -124,7 +125,7 @@ internal class Lightning : MonoBehaviour
 
 	private void Update()
 	{
-		float progress = (Time.time - born) / 0.25f;
+		float progress = (Time.time - born) / Lifetime;
 		if (progress >= 1f)
 		{
 			Destroy(gameObject);

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Linq;
+using CustomCards.Cards;
 using HarmonyLib;
 using ModdingUtils.MonoBehaviours;
 using Photon.Pun;
@@ -89,7 +90,7 @@ internal static class TreasureMap
 			return;
 		}
 		int count = Mathf.Max(1, CardUtils.CountCard(player, "Treasure map"));
-		float duration = 8f + 4f * (count - 1);
+		float duration = TreasureMapCard.BuffDuration + TreasureMapCard.BuffDurationPerExtraStack * (count - 1);
 		ReversibleEffect effect = player.gameObject.AddComponent<ReversibleEffect>();
 		effect.gunStatModifier.damage_mult = 1.3f;
 		effect.gunStatModifier.attackSpeed_mult = 0.77f;
@@ -151,7 +152,7 @@ internal class TreasureMarker : MonoBehaviour
 			position + new Vector3(-size, size),
 			position + new Vector3(size, -size)
 		});
-		if (CardUtils.Alive(owner) && Vector2.Distance(owner.transform.position, position) <= 1.5f)
+		if (CardUtils.Alive(owner) && Vector2.Distance(owner.transform.position, position) <= TreasureMapCard.PickupRadius)
 		{
 			NetworkingManager.RPC(typeof(TreasureMap), "RPCA_TreasureFound", new object[] { owner.playerID });
 			Destroy(gameObject);

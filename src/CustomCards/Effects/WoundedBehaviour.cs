@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CustomCards.Cards;
 using Photon.Pun;
 using UnityEngine;
 
@@ -33,9 +34,9 @@ namespace CustomCards.Effects
             if (UsedThisPoint.Contains(player.playerID) || !CardUtils.Alive(player))
                 return;
 
-            if (data.health / data.maxHealth > 0.25f) return;
+            if (data.health / data.maxHealth > WoundedCard.HealthThreshold) return;
             UsedThisPoint.Add(player.playerID);
-            float duration = 3f + 1.5f * (Stacks - 1);
+            float duration = WoundedCard.BaseDuration + WoundedCard.DurationPerExtraStack * (Stacks - 1);
             visibleAt = Time.time + duration;
 
             Hide();

@@ -104,7 +104,7 @@ namespace CustomCards.Testing
             DamageLog.Finish(__state, __instance.transform.position);
 
             // A killing hit is what those two cards are built on.
-            if (__state.refilled && data.player.GetComponent<TestDummy>() != null && DamageLog.SourceOverride != "Detonater explosion")
+            if (__state.refilled && data.player.GetComponent<TestDummy>() != null && DamageLog.SourceOverride != Detonater.SourceName)
             {
                 __state.Step("Counts as a kill (Detonater, Bloodthirsty)");
                 Detonater.OnPlayerDied(data.player);

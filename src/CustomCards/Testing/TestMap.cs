@@ -124,7 +124,7 @@ namespace CustomCards.Testing
             props.Clear();
             propByName.Clear();
             DamageLog.Clear();
-            Unbound.lockInputBools.Remove("CustomCards_TestMap");
+            Unbound.lockInputBools.Remove(TestMapUI.LockKey);
         }
 
         // ---------------------------------------------------------------------------

@@ -40,8 +40,8 @@ namespace CustomCards.Testing
         private static readonly float[] Speeds = { 0.25f, 0.5f, 1f, 1.5f };
         private static readonly string[] SpeedNames = { "0.25×", "0.5×", "1×", "1.5×" };
 
-        private string modFilter = "All mods";
-        private string[] modNames = { "All mods" };
+        private string modFilter = AllMods;
+        private string[] modNames = { AllMods };
         private const string AllMods = "All mods";
         private const float NumberLifetime = 1.2f;
 
