@@ -70,15 +70,15 @@ namespace CustomCards.Effects
             Object.Destroy(marker);
 
             if (owner == null) yield break;
-            GameObject gm = Object.Instantiate(DetonaterCard.ExplosionPrefab, pos,
+            GameObject blast = Object.Instantiate(DetonaterCard.ExplosionPrefab, pos,
                 Quaternion.identity);
-            gm.transform.localScale *= scale;
-            SetTeamColor.TeamColorThis(gm, PlayerSkinBank.GetPlayerSkinColors(owner.playerID));
+            blast.transform.localScale *= scale;
+            SetTeamColor.TeamColorThis(blast, PlayerSkinBank.GetPlayerSkinColors(owner.playerID));
 
             // 80 at one stack, +30 per extra stack, times the owner's gun damage.
             float dmg = (DetonaterCard.BaseDamage + DetonaterCard.DamagePerExtraStack * (stacks - 1)) * owner.data.weaponHandler.gun.damage;
 
-            Explosion[] explosions = gm.GetComponentsInChildren<Explosion>(true);
+            Explosion[] explosions = blast.GetComponentsInChildren<Explosion>(true);
 
             foreach (Explosion e in explosions)
             {

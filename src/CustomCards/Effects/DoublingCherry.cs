@@ -119,8 +119,8 @@ namespace CustomCards.Effects
                 if (EightDirections != null)
                     direction = (Vector3)EightDirections.Invoke(data.input, new object[] { direction });
             }
-            var shootA = swapped ? actions.Block : actions.Fire;
-            var shieldA = swapped ? actions.Fire : actions.Block;
+            var shootAction = swapped ? actions.Block : actions.Fire;
+            var shieldAction = swapped ? actions.Fire : actions.Block;
 
             foreach (Player c in clones)
             {
@@ -152,10 +152,10 @@ namespace CustomCards.Effects
                 input.jumpWasPressed = actions.Jump.WasPressed;
                 if (!input.silencedInput)
                 {
-                    input.shootIsPressed = shootA.IsPressed;
-                    input.shootWasPressed = shootA.WasPressed;
-                    input.shootWasReleased = shootA.WasReleased;
-                    input.shieldWasPressed = shieldA.WasPressed;
+                    input.shootIsPressed = shootAction.IsPressed;
+                    input.shootWasPressed = shootAction.WasPressed;
+                    input.shootWasReleased = shootAction.WasReleased;
+                    input.shieldWasPressed = shieldAction.WasPressed;
                 }
             }
         }
@@ -221,9 +221,9 @@ namespace CustomCards.Effects
         private void SpawnClone(int index)
         {
             // Three per row - above you, then left and right - each row higher up.
-            int ring = index / 3 + 1;
+            int row = index / 3 + 1;
             int side = new[] { 0, -1, 1 }[index % 3];
-            Vector3 spawnPoint = player.transform.position + new Vector3(side * 1.3f, CustomCards.Cards.DoublingCherryCard.SpawnHeight * ring, 0f);
+            Vector3 spawnPoint = player.transform.position + new Vector3(side * 1.3f, CustomCards.Cards.DoublingCherryCard.SpawnHeight * row, 0f);
 
             var obj = PhotonNetwork.Instantiate(PlayerAssigner.instance.playerPrefab.name,
                 spawnPoint, Quaternion.identity, 0);

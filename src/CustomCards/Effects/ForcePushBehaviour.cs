@@ -146,9 +146,9 @@ public class ForcePushBehaviour : CardBehaviour
             var view = body.GetComponentInParent<PhotonView>();
             if (view == null || view.ViewID == 0 || view.IsMine)
             {
-                var fromCor = body.worldCenterOfMass - center;
-                var fromCorForce = ((fromCor.sqrMagnitude < 0.01f ? dir : fromCor.normalized) + Vector2.up * 0.3f).normalized;
-                body.AddForce(fromCorForce * body.mass * (ForcePushCard.ObjectSpeedPerStack * stacks), ForceMode2D.Impulse);
+                var away = body.worldCenterOfMass - center;
+                var force = ((away.sqrMagnitude < 0.01f ? dir : away.normalized) + Vector2.up * 0.3f).normalized;
+                body.AddForce(force * body.mass * (ForcePushCard.ObjectSpeedPerStack * stacks), ForceMode2D.Impulse);
             }
         }
     }

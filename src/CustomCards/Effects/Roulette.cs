@@ -108,7 +108,7 @@ internal static class Roulette
 		}
 		Gun gun = p.data.weaponHandler.gun;
 		GunAmmo gunAmmo = gun.GetComponentInChildren<GunAmmo>();
-		List<string> list = new List<string>();
+		List<string> changes = new List<string>();
 		for (int i = 0; i < roll.stats.Length; i++)
 		{
 			bool up = roll.ups[i];
@@ -145,11 +145,11 @@ internal static class Roulette
 				p.data.stats.jump *= (up ? 1.2f : (1f / 1.2f));
 				break;
 			}
-			list.Add(StatName(roll.stats[i]) + " " + AmountText(roll.stats[i], up));
+			changes.Add(StatName(roll.stats[i]) + " " + AmountText(roll.stats[i], up));
 		}
 		if (showText)
 		{
-			CustomCardsPlugin.Instance.StartCoroutine(ShowResult(string.Join("   ", list)));
+			CustomCardsPlugin.Instance.StartCoroutine(ShowResult(string.Join("   ", changes)));
 		}
 	}
 

@@ -37,8 +37,8 @@ namespace CustomCards.Patches
             }
             NormalizeHitWindowPatch.Pending = null;
 
-            var health = __instance.GetComponent<CharacterData>();
-            if (health == null || damage == Vector2.zero)
+            var data = __instance.GetComponent<CharacterData>();
+            if (data == null || damage == Vector2.zero)
             {
                 return;
             }
@@ -46,8 +46,8 @@ namespace CustomCards.Patches
             var stacks = CardUtils.CountCard(bullet.ownPlayer, "Normalize");
             var percent = NormalizeCard.PercentFor(damage.magnitude, Mathf.Max(stacks, 1));
             var before = damage.magnitude;
-            damage = damage.normalized * (health.maxHealth * percent);
-            Testing.DamageLog.Step($"Normalize ({percent * 100f:0.#}% of {health.maxHealth:0} max HP)", before, damage.magnitude);
+            damage = damage.normalized * (data.maxHealth * percent);
+            Testing.DamageLog.Step($"Normalize ({percent * 100f:0.#}% of {data.maxHealth:0} max HP)", before, damage.magnitude);
         }
     }
 }

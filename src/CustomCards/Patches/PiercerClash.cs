@@ -206,16 +206,16 @@ namespace CustomCards.Patches
 
         public static bool IsNewContact(GameObject a, GameObject b)
         {
-            var pairA = a.GetComponent<ClashMemory>();
-            if (pairA == null) pairA = a.AddComponent<ClashMemory>();
-            var pairB = b.GetComponent<ClashMemory>();
-            if (pairB == null) pairB = b.AddComponent<ClashMemory>();
+            var memoryA = a.GetComponent<ClashMemory>();
+            if (memoryA == null) memoryA = a.AddComponent<ClashMemory>();
+            var memoryB = b.GetComponent<ClashMemory>();
+            if (memoryB == null) memoryB = b.AddComponent<ClashMemory>();
             var idA = a.GetInstanceID();
             var idB = b.GetInstanceID();
-            var recent = pairA.SeenRecently(idB) || pairB.SeenRecently(idA);
+            var recent = memoryA.SeenRecently(idB) || memoryB.SeenRecently(idA);
 
-            pairA.lastSeenFrame[idB] = Time.frameCount;
-            pairB.lastSeenFrame[idA] = Time.frameCount;
+            memoryA.lastSeenFrame[idB] = Time.frameCount;
+            memoryB.lastSeenFrame[idA] = Time.frameCount;
             return !recent;
         }
 

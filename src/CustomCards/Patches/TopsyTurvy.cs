@@ -85,16 +85,16 @@ namespace CustomCards.Patches
             {
                 return;
             }
-            var input = ___data.playerActions;
-            if (input == null)
+            var actions = ___data.playerActions;
+            if (actions == null)
             {
                 return;
             }
 
-            __instance.shootIsPressed = input.Block.IsPressed;
-            __instance.shootWasPressed = input.Block.WasPressed;
-            __instance.shootWasReleased = input.Block.WasReleased;
-            __instance.shieldWasPressed = input.Fire.WasPressed;
+            __instance.shootIsPressed = actions.Block.IsPressed;
+            __instance.shootWasPressed = actions.Block.WasPressed;
+            __instance.shootWasReleased = actions.Block.WasReleased;
+            __instance.shieldWasPressed = actions.Fire.WasPressed;
         }
     }
 

@@ -148,7 +148,7 @@ namespace CustomCards.Testing
             }
             m.size = 20f;
 
-                        Collider2D template = FindGroundTemplate(m);
+            Collider2D template = FindGroundTemplate(m);
             string templateName = template != null ? template.name : "box prefab";
             GameObject fl = template != null
                 ? CloneAsFloor(template.gameObject, m.transform)
