@@ -15,8 +15,6 @@ namespace CustomCards.Effects
         /// <summary>Prefix of DamageLog source keys, so divergence traces can show who fired.</summary>
         public const string SourceName = "Detonater explosion";
 
-        private const float FuseSeconds = 1f;
-
         /// <summary>
         /// Starts a fuse at the victim's position for each player on another team
         /// who holds Detonater.
@@ -53,9 +51,9 @@ namespace CustomCards.Effects
 
             float t = 0f;
             float phase = 0f;
-            while (t < FuseSeconds)
+            while (t < DetonaterCard.FuseTime)
             {
-                float k = t / FuseSeconds;
+                float k = t / DetonaterCard.FuseTime;
                 phase += Time.deltaTime * Mathf.Lerp(3f, 14f, k);   // pulses faster as the fuse runs down
                 bool on = Mathf.Repeat(phase, 1f) < 0.5f;
                 Color c = warn;

@@ -15,7 +15,6 @@ public class FlameOnBehaviour : CardBehaviour
     private const float MaxFallSpeed = 18f;
     private const float MaxFallTime = 4f;
     private const float FadeTime = 1.5f;
-    private const float TickInterval = 0.25f;
     private readonly List<Flame> trail = new();
     private float burningUntil = -1f;
     private float nextTrail;
@@ -85,7 +84,7 @@ public class FlameOnBehaviour : CardBehaviour
 
         if (trail.Count > 0 && Time.time >= nextTick)
         {
-            nextTick = Time.time + TickInterval;
+            nextTick = Time.time + FlameOnCard.TickInterval;
             BurnEnemies();
         }
     }

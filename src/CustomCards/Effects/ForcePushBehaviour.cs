@@ -14,12 +14,6 @@ namespace CustomCards.Effects;
 /// </summary>
 public class ForcePushBehaviour : CardBehaviour
 {
-    /// <summary>How long the wind-up plays out before the knockback.</summary>
-    private const float WindUp = 0.3f;
-
-    /// <summary>Half the cone's opening angle, in degrees.</summary>
-    public const float ConeHalfAngle = 15f;
-
     protected override string CardName => "Force push";
 
     private void Start()
@@ -56,7 +50,7 @@ public class ForcePushBehaviour : CardBehaviour
         {
             return true;
         }
-        return Vector2.Angle(dir, toPoint) <= ConeHalfAngle;
+        return Vector2.Angle(dir, toPoint) <= ForcePushCard.ConeHalfAngle;
     }
 
     private void OnDestroy()
@@ -89,7 +83,7 @@ public class ForcePushBehaviour : CardBehaviour
         Func<Vector2> dir = () => fromImpact || player == null ? impactDir : GunDirection(player);
         ForcePushCone.Spawn(player, center, dir, ForcePushCard.RadiusFor(stacks));
 
-        yield return new WaitForSeconds(WindUp);
+        yield return new WaitForSeconds(ForcePushCard.WindUp);
         // you might have left, or died, while the wind-up played out
         if (player == null || !CardUtils.Alive(player))
         {

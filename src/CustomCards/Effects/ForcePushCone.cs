@@ -1,4 +1,5 @@
 using System;
+using CustomCards.Cards;
 using UnityEngine;
 
 namespace CustomCards.Effects;
@@ -16,9 +17,6 @@ public class ForcePushCone : MonoBehaviour
 
     /// <summary>How early the filling out catches up - the higher this is, the earlier it gets there.</summary>
     private const float Sharpness = 4f;
-
-    /// <summary>How long the wind-up lasts.</summary>
-    private const float WindUp = 0.3f;
 
     private const float FadeOut = 0.25f;
 
@@ -52,7 +50,7 @@ public class ForcePushCone : MonoBehaviour
     private void Build()
     {
         var r = radius;
-        var angle = ForcePushBehaviour.ConeHalfAngle * Mathf.Deg2Rad;
+        var angle = ForcePushCard.ConeHalfAngle * Mathf.Deg2Rad;
         var verts = new Vector3[ArcPoints + 2];
         var cols = new Color[verts.Length];
         var tris = new int[ArcPoints * 3];
@@ -87,7 +85,7 @@ public class ForcePushCone : MonoBehaviour
     private void LateUpdate()
     {
         var elapsed = Time.time - born;
-        if (elapsed > WindUp + FadeOut)
+        if (elapsed > ForcePushCard.WindUp + FadeOut)
         {
             Destroy(gameObject);
             return;
@@ -103,15 +101,15 @@ public class ForcePushCone : MonoBehaviour
 
         // catches up over the early part of the wind-up, settles in
         float opacity;
-        if (elapsed < WindUp)
+        if (elapsed < ForcePushCard.WindUp)
         {
-            var t = elapsed / WindUp;
+            var t = elapsed / ForcePushCard.WindUp;
             opacity = MaxAlpha * (Mathf.Exp(Sharpness * t) - 1f) / (Mathf.Exp(Sharpness) - 1f);
         }
         else
         {
             // and winks out once the hit goes through
-            var fade = (elapsed - WindUp) / FadeOut;
+            var fade = (elapsed - ForcePushCard.WindUp) / FadeOut;
             opacity = Mathf.Lerp(MaxAlpha, 0f, fade);
         }
 
