@@ -62,14 +62,14 @@ namespace CustomCards.Effects
                 _ => RequestAll());
         }
 
-        private static System.Collections.IEnumerator DestroyAll()
+        private static IEnumerator DestroyAll()
         {
             foreach (DoublingCherryOwner o in DoublingCherryOwner.All.ToList())
                 o.DestroyClones();
             yield break;
         }
 
-        private static System.Collections.IEnumerator RequestAll()
+        private static IEnumerator RequestAll()
         {
             foreach (DoublingCherryOwner o in DoublingCherryOwner.All.ToList())
                 o.RequestSpawn();

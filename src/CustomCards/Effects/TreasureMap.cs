@@ -56,7 +56,7 @@ internal static class TreasureMap
 	{
 		Camera cam = MainCam.instance != null ? MainCam.instance.cam : null;
 		float halfHeight = MapManager.instance != null && MapManager.instance.currentMap != null ? MapManager.instance.currentMap.Map.size : 20f;
-		float halfWidth = halfHeight * (cam != null ? cam.aspect : 1.7777778f);
+		float halfWidth = halfHeight * (cam != null ? cam.aspect : 16f / 9f);
 		Vector2 center = cam != null ? (Vector2)cam.transform.position : Vector2.zero;
 		halfHeight = Mathf.Max(1f, halfHeight - margin);
 		halfWidth = Mathf.Max(1f, halfWidth - margin);
