@@ -8,7 +8,6 @@ using TMPro;
 using UnboundLib;
 using UnboundLib.Networking;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace CustomCards.Effects;
 
